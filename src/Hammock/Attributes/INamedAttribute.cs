@@ -1,0 +1,10 @@
+namespace Hammock.Attributes
+{
+    /// <summary>
+    /// Internal, so Name is visible only inside the Hammock assembly.
+    /// </summary>
+    internal interface INamedAttribute
+    {
+        string Name { get; }
+    }
+}

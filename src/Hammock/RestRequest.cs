@@ -1,0 +1,6 @@
+namespace Hammock
+{
+    public class RestRequest : RestBase
+    {
+    }
+}

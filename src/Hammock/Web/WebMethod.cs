@@ -1,0 +1,11 @@
+namespace Hammock.Web
+{
+    [System.Serializable]
+    public enum WebMethod
+    {
+        Get = 0,
+        Post = 1,
+        Put = 2,
+        Delete = 3,
+    }
+}

@@ -1,4 +1,51 @@
+using System;
+using System.Threading;
+using System.Windows;
+using System.Windows.Interop;
+
 namespace TaskDialogInterop {
+	#region public static class TaskDialog
+	/// <summary>
+	/// Shows task dialogs with the native TaskDialogIndirect of comctl32 version 6.
+	/// </summary>
+	public static class TaskDialog {
+		/// <summary>
+		/// Shows the dialog and waits until it closes. Called on a thread that is not STA, such as
+		/// a thread-pool thread, it shows the dialog on an STA thread of its own.
+		/// </summary>
+		public static TaskDialogResult Show(TaskDialogOptions options) {
+			var owner = options.Owner == null ? IntPtr.Zero : new WindowInteropHelper(options.Owner).Handle;
+			if (Thread.CurrentThread.GetApartmentState() == ApartmentState.STA) {
+				return VistaTaskDialog.Show(options, owner);
+			}
+			TaskDialogResult result = null;
+			var thread = new Thread(() => result = VistaTaskDialog.Show(options, owner));
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			thread.Join();
+			return result;
+		}
+
+		/// <summary>
+		/// Shows a message with common buttons and stock icons, and returns the button that closed it.
+		/// </summary>
+		public static TaskDialogSimpleResult ShowMessage(Window owner, string title, string mainInstruction, string content, string expandedInfo, string verificationText, string footerText, TaskDialogCommonButtons commonButtons, VistaTaskDialogIcon mainIcon, VistaTaskDialogIcon footerIcon) {
+			return Show(new TaskDialogOptions {
+				Owner = owner,
+				Title = title,
+				MainInstruction = mainInstruction,
+				Content = content,
+				ExpandedInfo = expandedInfo,
+				VerificationText = verificationText,
+				FooterText = footerText,
+				CommonButtons = commonButtons,
+				MainIcon = mainIcon,
+				FooterIcon = footerIcon,
+			}).Result;
+		}
+	}
+	#endregion
+
 	#region public delegate bool TaskDialogCallback(IActiveTaskDialog dialog, VistaTaskDialogNotificationArgs args, object callbackData)
 	public delegate bool TaskDialogCallback(IActiveTaskDialog dialog, VistaTaskDialogNotificationArgs args, object callbackData);
 	#endregion

@@ -20,7 +20,7 @@ namespace Soarer.NowPlaying
         public System.Runtime.InteropServices.ComTypes.FILETIME ExpireTime { get; set; }
         public System.Runtime.InteropServices.ComTypes.FILETIME LastAccessTime { get; set; }
         public System.Runtime.InteropServices.ComTypes.FILETIME LastSyncTime { get; set; }
-        public object HeaderInfo { get; set; }
+        public System.IntPtr HeaderInfo { get; set; }
         public uint HeaderInfoSize { get; set; }
         public string FileExtension { get; set; }
         public uint ExemptDelta { get; set; }

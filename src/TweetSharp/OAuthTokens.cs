@@ -1,0 +1,19 @@
+namespace TweetSharp
+{
+    public class OAuthRequestToken
+    {
+        public string Token { get; set; }
+        public string TokenSecret { get; set; }
+    }
+
+    /// <summary>
+    /// An access token, with the user it was granted for.
+    /// </summary>
+    public class OAuthAccessToken
+    {
+        public string Token { get; set; }
+        public string TokenSecret { get; set; }
+        public long UserId { get; set; }
+        public string ScreenName { get; set; }
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace TweetSharp
+{
+    /// <summary>
+    /// Base of the service's JSON converters.
+    /// </summary>
+    public abstract class TwitterConverterBase : JsonConverter
+    {
+        protected static bool IsNullableType(Type type)
+        {
+            return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>);
+        }
+    }
+
+    /// <summary>
+    /// Reads a model as usual and keeps the JSON object it was read from in RawSource.
+    /// </summary>
+    internal class TwitterModelConverter : TwitterConverterBase
+    {
+        public override bool CanWrite { get { return false; } }
+
+        public override bool CanConvert(Type objectType)
+        {
+            return typeof(ITwitterModel).IsAssignableFrom(objectType);
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
+            // Dates stay text here so that RawSource keeps them as sent; Populate parses them.
+            var dateParseHandling = reader.DateParseHandling;
+            reader.DateParseHandling = DateParseHandling.None;
+            var json = JObject.Load(reader);
+            reader.DateParseHandling = dateParseHandling;
+            var model = (ITwitterModel)Activator.CreateInstance(objectType);
+            serializer.Populate(json.CreateReader(), model);
+            model.RawSource = json.ToString(Formatting.None);
+            return model;
+        }
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

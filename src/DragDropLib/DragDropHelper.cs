@@ -30,7 +30,7 @@ namespace DragDropLib
 
         void Drop([MarshalAs(UnmanagedType.Interface), In] IDataObject dataObject, [In] ref Win32Point pt, [In] int effect);
 
-        void Show([In] bool show);
+        void Show([MarshalAs(UnmanagedType.Bool), In] bool show);
     }
 
     /// <summary>

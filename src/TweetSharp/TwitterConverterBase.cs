@@ -39,7 +39,12 @@ namespace TweetSharp
             var json = JObject.Load(reader);
             reader.DateParseHandling = dateParseHandling;
             var model = (ITwitterModel)Activator.CreateInstance(objectType);
-            serializer.Populate(json.CreateReader(), model);
+            // A converter's serializer does not set its date settings on a reader it is given.
+            var properties = json.CreateReader();
+            properties.DateFormatString = reader.DateFormatString;
+            properties.DateTimeZoneHandling = reader.DateTimeZoneHandling;
+            properties.Culture = reader.Culture;
+            serializer.Populate(properties, model);
             model.RawSource = json.ToString(Formatting.None);
             return model;
         }

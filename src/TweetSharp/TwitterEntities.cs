@@ -16,8 +16,9 @@ namespace TweetSharp
     /// <summary>
     /// The entities of a text. Enumerating gives all kinds together in the order they appear in
     /// the text; entities that start at the same index (several media share one link) come last
-    /// listed first.
+    /// listed first. JsonObject keeps it read as an object, not as a list.
     /// </summary>
+    [JsonObject]
     public class TwitterEntities : IEnumerable<TwitterEntity>
     {
         [JsonProperty("hashtags")]

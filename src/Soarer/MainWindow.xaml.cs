@@ -341,7 +341,7 @@ namespace Soarer
 		// オプションメニューがクリックされた時
 		private void OptionMenuItem_Click(object sender, RoutedEventArgs e)
 		{
-			var window = new SettingWindow(this);
+			var window = new SettingWindow(this, SettingWindow.Category.Application);
 			window.Owner = this;
 			window.ShowDialog();
 		}

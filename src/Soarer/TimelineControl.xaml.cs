@@ -388,7 +388,7 @@ namespace Soarer {
 				double oldScrollPercentage = _scrollProvider.VerticalScrollPercent;
 				// Adding the extent change keeps the same posts in view when posts are inserted
 				// above: offset 100 plus 300 px of new posts → 400.
-				_scrollViewer.ScrollToVerticalOffset(_lastVerticalOffset + e.ExtentHeightChange);
+				this.ScrollViewer.ScrollToVerticalOffset(_lastVerticalOffset + e.ExtentHeightChange);
 
 
 				// Starting from the pinned offset, the view then glides back to the top over 400

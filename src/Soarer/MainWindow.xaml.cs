@@ -1219,7 +1219,7 @@ namespace Soarer
 			{
 				this.Dispatcher.BeginInvoke(new Action(() =>
 				{
-					var animation2 = new DoubleAnimation(0.0, StatusTextBlock.ActualHeight, duration);
+					var animation2 = new DoubleAnimation(0.0, (double)StatusTextBlock.GetAnimationBaseValue(HeightProperty), duration);
 					this.StatusTextBlock.BeginAnimation(HeightProperty, animation2);
 				}));
 			}

@@ -6,13 +6,6 @@ namespace Hammock
 {
     public class RestClient : RestBase
     {
-        public virtual RestResponse Request(RestRequest request)
-        {
-            var response = new RestResponse();
-            Send(request, response, null);
-            return response;
-        }
-
         public virtual RestResponse<T> Request<T>(RestRequest request)
         {
             var response = new RestResponse<T>();

@@ -1,9 +1,10 @@
 namespace TweetSharp
 {
+    /// <summary>
+    /// A request token; the program keeps one per account but reads none of it.
+    /// </summary>
     public class OAuthRequestToken
     {
-        public string Token { get; set; }
-        public string TokenSecret { get; set; }
     }
 
     /// <summary>

@@ -296,13 +296,8 @@ namespace TweetSharp
         #region OAuth
 
         /// <summary>
-        /// Exchanges a user name and password for an access token (xAuth); null on failure.
+        /// Exchanges a user name and password for an access token (xAuth).
         /// </summary>
-        public OAuthAccessToken GetAccessTokenWithXAuth(string username, string password)
-        {
-            return GetAccessTokenWithXAuthResponse(username, password).ContentEntity;
-        }
-
         public void GetAccessTokenWithXAuth(string username, string password, Action<OAuthAccessToken, TwitterResponse> action)
         {
             WithCallback(action, () => GetAccessTokenWithXAuthResponse(username, password));

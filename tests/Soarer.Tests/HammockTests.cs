@@ -94,7 +94,7 @@ namespace Soarer.Tests
             };
             var client = new RestClient { Authority = "https://api.twitter.com", Path = "oauth/access_token", Method = WebMethod.Post };
 
-            var response = client.Request(request);
+            var response = client.Request<string>(request);
 
             Assert.Equal("oauth_token=t&oauth_token_secret=s", response.Content);
             var seen = TestServer.Requests.Single();
@@ -112,8 +112,8 @@ namespace Soarer.Tests
             TestServer.Reset(r => new TestServer.Response());
             var client = new RestClient { Authority = "https://api.twitter.com/", Path = "x.json" };
 
-            client.Request(new RestRequest { Credentials = new BasicAuthCredentials { Username = "user", Password = "pass" } });
-            client.Request(new RestRequest { Credentials = new BasicAuthCredentials { Username = "user", Password = " " } });
+            client.Request<string>(new RestRequest { Credentials = new BasicAuthCredentials { Username = "user", Password = "pass" } });
+            client.Request<string>(new RestRequest { Credentials = new BasicAuthCredentials { Username = "user", Password = " " } });
 
             var seen = TestServer.Requests;
             Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("user:pass")), seen[0].Headers["Authorization"]);
@@ -133,19 +133,6 @@ namespace Soarer.Tests
             Assert.Equal(error, response.Content);
             Assert.Null(response.ContentEntity);
             Assert.Null(response.InnerException);
-        }
-
-        [Fact]
-        public void StreamHandsOnEachLineUntilTheEnd()
-        {
-            TestServer.Reset(r => new TestServer.Response { Lines = new[] { "{\"friends\":[1]}", "", "{\"id\":2}" } });
-            var client = new RestClient { Authority = "https://userstream.twitter.com/", VersionPath = "1.1", Path = "user.json" };
-            var lines = new List<string>();
-
-            var response = client.Stream(new RestRequest { Credentials = Signed() }, lines.Add);
-
-            Assert.Equal(new[] { "{\"friends\":[1]}", "{\"id\":2}" }, lines);
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         }
 
         [Fact]

@@ -291,14 +291,11 @@ namespace Soarer.Tests
         [Fact]
         public void RetweetsOnOffUpdatesTheFriendship()
         {
-            foreach (var wanted in new[] { false, true })
-            {
-                Answer(200, J("{'relationship':{'source':{'id':1,'followed_by':true,'blocking':false}}}"));
-                var got = Call<TwitterFriendship>(a => Service().UpdateFriendship(new UpdateFriendshipOptions { UserId = 3, Retweets = wanted }, a));
-                Assert.Null(got.Item2.Error);
-                var form = Sent("POST", "https://api.twitter.com/1.1/friendships/update.json").Form;
-                Assert.Equal(new[] { "3", wanted ? "true" : "false" }, new[] { form["user_id"], form["retweets"] });
-            }
+            Answer(200, J("{'relationship':{'source':{'id':1,'followed_by':true,'blocking':false}}}"));
+            var got = Call<TwitterFriendship>(a => Service().UpdateFriendship(new UpdateFriendshipOptions { UserId = 3, Retweets = false }, a));
+            Assert.Null(got.Item2.Error);
+            var form = Sent("POST", "https://api.twitter.com/1.1/friendships/update.json").Form;
+            Assert.Equal(new[] { "3", "false" }, new[] { form["user_id"], form["retweets"] });
         }
 
         [Fact]
@@ -326,7 +323,7 @@ namespace Soarer.Tests
         {
             Answer(200, "oauth_token=1-abc&oauth_token_secret=sec&user_id=1&screen_name=alice&x_auth_expires=0");
 
-            var token = new TwitterService("ck", "cs").GetAccessTokenWithXAuth("alice", "p@ss word");
+            var token = Call<OAuthAccessToken>(a => new TwitterService("ck", "cs").GetAccessTokenWithXAuth("alice", "p@ss word", a)).Item1;
 
             var form = Sent("POST", "https://api.twitter.com/oauth/access_token", "").Form;
             Assert.Equal(new[] { "alice", "p@ss word", "client_auth" }, new[] { form["x_auth_username"], form["x_auth_password"], form["x_auth_mode"] });

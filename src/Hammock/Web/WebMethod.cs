@@ -5,7 +5,5 @@ namespace Hammock.Web
     {
         Get = 0,
         Post = 1,
-        Put = 2,
-        Delete = 3,
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -19,12 +18,7 @@ namespace Hammock.Web
 
         protected WebQuery(IWebQueryInfo info, bool enableTrace)
         {
-            Info = info;
-            TraceEnabled = enableTrace;
         }
-
-        public IWebQueryInfo Info { get; private set; }
-        public bool TraceEnabled { get; private set; }
 
         public WebParameterCollection Parameters
         {
@@ -42,17 +36,13 @@ namespace Hammock.Web
             var parameters = new WebParameterCollection();
             parameters.AddRange(request.Parameters);
             parameters.AddRange(Parameters);
-            var hasBody = method == WebMethod.Post || method == WebMethod.Put;
+            var hasBody = method == WebMethod.Post;
             if (!hasBody && parameters.Count > 0)
             {
                 url += (url.Contains("?") ? "&" : "?") + FormEncode(parameters);
                 parameters.Clear();
             }
             var verb = method.ToString().ToUpperInvariant();
-            if (TraceEnabled)
-            {
-                Trace.WriteLine(verb + " " + url);
-            }
 
             try
             {

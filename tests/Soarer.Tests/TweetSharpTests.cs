@@ -303,7 +303,8 @@ namespace Soarer.Tests
         {
             Answer(200, J("{'id':3,'screen_name':'alice','description':'see http://t.co/d','entities':{'description':{'urls':[{'url':'http://t.co/d','indices':[4,17]}]}}}"));
             var user = End<TwitterUser>(Service().BeginGetUserProfileFor(new GetUserProfileForOptions { ScreenName = "alice" })).ContentEntity;
-            Assert.Equal("alice", Sent("GET", "https://api.twitter.com/1.1/users/show.json").Query["screen_name"]);
+            // The unset UserId is not sent.
+            Assert.EndsWith("/users/show.json?screen_name=alice", Sent("GET", "https://api.twitter.com/1.1/users/show.json").Url);
             Assert.Equal("http://t.co/d", user.Entities.Description.Urls.Single().Value);
             Assert.Empty(user.Entities.Url);
 

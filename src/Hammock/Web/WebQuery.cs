@@ -16,6 +16,9 @@ namespace Hammock.Web
     {
         private readonly WebParameterCollection _parameters = new WebParameterCollection();
 
+        /// <summary>
+        /// The credentials hand on an info and a trace flag; no caller sets either, so neither is kept.
+        /// </summary>
         protected WebQuery(IWebQueryInfo info, bool enableTrace)
         {
         }

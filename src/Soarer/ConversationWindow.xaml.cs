@@ -404,8 +404,9 @@ namespace Soarer
 
         public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Ignores value and returns the member named by the parameter.
-            return Enum.Parse(targetType, parameter as string);
+            // The checked button stores the member named by the parameter; the button its group
+            // unchecks stores nothing, so it doesn't overwrite that choice.
+            return true.Equals(value) ? Enum.Parse(targetType, parameter as string) : Binding.DoNothing;
         }
     }
 

@@ -259,6 +259,7 @@ namespace Soarer {
 					}
 					TwitterErrorResolver.ShowErrorMessage(response.Error, "Soarer for Windows", "ツイートをお気に入りに登録または解除できません", MainWindow);
 					status.Body.IsFavorited = !status.Body.IsFavorited;
+					return;
 				}
 				status.Body.IsFavorited = _result.IsFavorited;
 			});

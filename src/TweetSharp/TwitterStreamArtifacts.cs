@@ -12,7 +12,8 @@ namespace TweetSharp
     }
 
     /// <summary>
-    /// The list of followed ids that opens a user stream.
+    /// The first message of a user stream, {"friends":[...]}: it tells that the stream is live.
+    /// The ids are not kept; RawSource holds them.
     /// </summary>
     public class TwitterUserStreamFriends : TwitterStreamArtifact
     {

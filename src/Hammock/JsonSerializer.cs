@@ -6,8 +6,9 @@ using Newtonsoft.Json.Serialization;
 namespace Hammock
 {
     /// <summary>
-    /// Reads the service's JSON: snake_case keys fill PascalCase properties, and dates such as
-    /// "Wed Aug 27 13:08:45 +0000 2008" are read as UTC. A body that does not fit T gives default(T).
+    /// Reads the service's JSON: snake_case keys fill PascalCase properties, dates such as
+    /// "Wed Aug 27 13:08:45 +0000 2008" are read as UTC, and a null value is read as an absent one.
+    /// A body that does not fit T gives default(T).
     /// </summary>
     public class JsonSerializer
     {
@@ -17,6 +18,7 @@ namespace Hammock
             DateFormatString = "ddd MMM dd HH:mm:ss zzz yyyy",
             Culture = CultureInfo.InvariantCulture,
             DateTimeZoneHandling = DateTimeZoneHandling.Utc,
+            NullValueHandling = NullValueHandling.Ignore,
         };
 
         public T DeserializeJson<T>(string json)

@@ -136,12 +136,13 @@ namespace Soarer.Tests
         }
 
         [Fact]
-        public void DeserializeJsonReadsSnakeCaseAndDatesAndGivesDefaultOnOtherShape()
+        public void DeserializeJsonReadsSnakeCaseDatesAndNullsAndGivesDefaultOnOtherShape()
         {
             var serializer = new JsonSerializer();
 
-            var item = serializer.DeserializeJson<Item>("{\"id\":5,\"screen_name\":\"a\",\"created_at\":\"Wed Aug 27 13:08:45 +0000 2008\"}");
+            var item = serializer.DeserializeJson<Item>("{\"id\":null,\"screen_name\":\"a\",\"created_at\":\"Wed Aug 27 13:08:45 +0000 2008\"}");
 
+            Assert.Equal(0, item.Id);
             Assert.Equal("a", item.ScreenName);
             Assert.Equal(new DateTime(2008, 8, 27, 13, 8, 45, DateTimeKind.Utc), item.CreatedAt);
             Assert.Equal(DateTimeKind.Utc, item.CreatedAt.Kind);

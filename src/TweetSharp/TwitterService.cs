@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using Hammock;
@@ -29,6 +30,7 @@ namespace TweetSharp
         private readonly string _consumerSecret;
         private string _token;
         private string _tokenSecret;
+        private int _streaming;
 
         public TwitterService(string consumerKey, string consumerSecret)
         {
@@ -220,9 +222,14 @@ namespace TweetSharp
         /// <summary>
         /// Opens the user stream and hands on each message as it comes, on a worker thread, and a
         /// TwitterUserStreamEnd when the stream closes (with response.Error set if it failed).
+        /// While this service's stream is open, another call opens none.
         /// </summary>
         public void StreamUser(Action<TwitterStreamArtifact, TwitterResponse> action)
         {
+            if (Interlocked.Exchange(ref _streaming, 1) == 1)
+            {
+                return;
+            }
             var request = NewRequest(WebMethod.Get, "user.json");
             request.Authority = Globals.UserStreamsAuthorityt;
             Task.Factory.StartNew(() =>
@@ -240,6 +247,7 @@ namespace TweetSharp
                 {
                     response.ErrorContentEntity = ReadError(response);
                 }
+                Interlocked.Exchange(ref _streaming, 0);
                 action(new TwitterUserStreamEnd(), new TwitterResponse(response));
             }, TaskCreationOptions.LongRunning);
         }

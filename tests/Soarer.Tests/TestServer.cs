@@ -83,7 +83,6 @@ namespace Soarer.Tests
                 _listener = new HttpListener();
                 _listener.Prefixes.Add("http://127.0.0.1:" + _port + "/");
                 _listener.Start();
-                ServicePointManager.DefaultConnectionLimit = 64;
                 foreach (var host in new[] { "api", "upload", "userstream" })
                 {
                     WebRequest.RegisterPrefix("https://" + host + ".twitter.com/", new Redirect());

@@ -189,6 +189,34 @@ namespace Soarer.Tests
         }
 
         [Fact]
+        public void StreamsOfThreeServicesRunAtOnceAndAnOpenStreamIsNotOpenedAgain()
+        {
+            var release = new ManualResetEvent(false);
+            IEnumerable<string> HeldOpen()
+            {
+                yield return TweetJson;
+                release.WaitOne(10000);
+            }
+            TestServer.Reset(r => new TestServer.Response { Lines = HeldOpen() });
+            var statuses = new CountdownEvent(3);
+            var ended = new CountdownEvent(3);
+            var services = new[] { Service(), Service(), Service() };
+
+            foreach (var service in services)
+            {
+                service.StreamUser((artifact, response) => (artifact is TwitterUserStreamEnd ? ended : statuses).Signal());
+            }
+            Assert.True(statuses.Wait(10000));
+            var again = new ManualResetEvent(false);
+            services[0].StreamUser((artifact, response) => again.Set());
+
+            Assert.False(again.WaitOne(1000));
+            release.Set();
+            Assert.True(ended.Wait(10000));
+            Assert.Equal(3, TestServer.Requests.Count);
+        }
+
+        [Fact]
         public void SendTweetPostsReplyIdAndMediaIds()
         {
             Answer(200, TweetJson);

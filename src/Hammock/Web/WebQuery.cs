@@ -51,6 +51,12 @@ namespace Hammock.Web
             {
                 var web = WebRequest.Create(url);
                 web.Method = verb;
+                var http = web as HttpWebRequest;
+                if (onLine != null && http != null)
+                {
+                    // a stream holds its connection while it runs, so each one gets its own
+                    http.ServicePoint.ConnectionLimit = int.MaxValue;
+                }
                 var signed = request.Files.Count > 0 ? new WebParameterCollection() : parameters;
                 var authorization = GetAuthorizationHeader(url, method, signed);
                 if (authorization != null)

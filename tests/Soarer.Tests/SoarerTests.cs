@@ -55,7 +55,7 @@ namespace Soarer.Tests
                 Activity("reply", User(5, "e"), Tweet(300, "@me hi", User(5, "e")), mine),
                 Activity("favorite", User(6, "b"), mine, ""),
                 Activity("retweet", User(7, "d"), Tweet(201, "RT @me: hello", User(7, "d")), mine),
-                Activity("mention", User(8, "f"), Tweet(400, "@me yo", User(8, "f")), "")) + "]";
+                Activity("mention", User(8, "f"), "", Tweet(400, "@me yo", User(8, "f")))) + "]";
             TwitterActivity[] activities = null;
 
             Serve(body, () => activities = Service.ListActivityAboutMe().ToArray(),
@@ -69,6 +69,7 @@ namespace Soarer.Tests
             Assert.Equal(new[] { "g" }, activities[2].Sources.Select(u => u.ScreenName));
             Assert.Equal("@me hi", ((TwitterStatus)activities[3].Targets[0]).Text);
             Assert.Equal("f", activities[4].Sources[0].ScreenName);
+            Assert.Equal("@me yo", activities[4].TargetObjects[0].Text);
         }
 
         [Fact]

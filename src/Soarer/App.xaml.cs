@@ -12,6 +12,8 @@ namespace Soarer
     // Application Entry Point.
     private void Application_Startup(object sender, StartupEventArgs e)
     {
+      // Relative files (update.zip, old_version, LastException.json) are found beside Soarer.exe.
+      Environment.CurrentDirectory = Settings.Utilities.StartupPath;
       // UI-thread exceptions are swallowed. Only those from other threads are reported and end the
       // app.
       DispatcherUnhandledException += new DispatcherUnhandledExceptionEventHandler(App_DispatcherUnhandledException);

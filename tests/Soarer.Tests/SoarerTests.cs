@@ -128,7 +128,8 @@ namespace Soarer.Tests
 
     public class UtilitiesTests : IDisposable
     {
-        // The settings files go to the current folder, so each test gets its own.
+        // The settings files go beside Soarer.exe whatever the current folder is, so each test runs
+        // in a folder of its own and leaves no settings file behind.
         readonly string _folder = Path.Combine(Path.GetTempPath(), "soarer-" + Guid.NewGuid().ToString("N"));
         readonly string _previous = Environment.CurrentDirectory;
 
@@ -142,6 +143,15 @@ namespace Soarer.Tests
         {
             Environment.CurrentDirectory = _previous;
             Directory.Delete(_folder, true);
+            foreach (var name in new[] { "Settings", "MuteSettings", "AccountSettings", Properties.Resources.LastExceptionFileName })
+            {
+                File.Delete(Beside(name));
+            }
+        }
+
+        static string Beside(string name)
+        {
+            return Path.Combine(Path.GetDirectoryName(typeof(Utilities).Assembly.Location), name + ".json");
         }
 
         [Fact]
@@ -155,7 +165,7 @@ namespace Soarer.Tests
             Utilities.SaveSettings(settings);
             var read = Utilities.LoadSettings<Settings.Settings>("Settings");
 
-            Assert.Contains("\"Theme\": \"Dark\"", File.ReadAllText("Settings.json"));
+            Assert.Contains("\"Theme\": \"Dark\"", File.ReadAllText(Beside("Settings")));
             Assert.Equal(ThemeType.Dark, read.View.Theme);
             Assert.Equal(15, read.View.Timeline.Font.Size);
             Assert.Equal("{MUSIC} #nowplaying", read.Format.NowPlaying.Text);
@@ -179,7 +189,7 @@ namespace Soarer.Tests
             Assert.Equal(new[] { "#tag" }, read.HashTags);
             Assert.Empty(read.Clients);
 
-            File.WriteAllText("MuteSettings.json", "{\"Version\":\"0.9\",\"Users\":[\"x\"],\"Clients\":null}");
+            File.WriteAllText(Beside("MuteSettings"), "{\"Version\":\"0.9\",\"Users\":[\"x\"],\"Clients\":null}");
             read = Utilities.LoadSettings<MuteSettings>("MuteSettings");
             Assert.Equal(new[] { "x" }, read.Users);
             Assert.NotNull(read.Clients);
@@ -201,7 +211,7 @@ namespace Soarer.Tests
             Utilities.SaveSettings(accounts, true);
             var read = Utilities.LoadSettings<AccountSettings>("AccountSettings");
 
-            var bytes = File.ReadAllBytes("AccountSettings.json");
+            var bytes = File.ReadAllBytes(Beside("AccountSettings"));
             Assert.DoesNotContain("soarer-secret", Encoding.UTF8.GetString(bytes));
             Assert.NotEqual((byte)'{', bytes[0]);
             var account = read.Accounts.Single();
@@ -214,7 +224,7 @@ namespace Soarer.Tests
         [Fact]
         public void MissingOrUnreadableFileGivesDefaults()
         {
-            File.WriteAllText("Settings.json", "{ not json");
+            File.WriteAllText(Beside("Settings"), "{ not json");
 
             var settings = Utilities.LoadSettings<Settings.Settings>("Settings");
             var accounts = Utilities.LoadSettings<AccountSettings>("AccountSettings");
@@ -236,7 +246,7 @@ namespace Soarer.Tests
 
             var read = Utilities.LoadSettings<ReportException>(Properties.Resources.LastExceptionFileName);
 
-            Assert.True(File.Exists(Properties.Resources.LastExceptionFileName + ".json"));
+            Assert.True(File.Exists(Beside(Properties.Resources.LastExceptionFileName)));
             Assert.Equal("boom", read.Message);
         }
     }

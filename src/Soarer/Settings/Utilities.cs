@@ -34,14 +34,15 @@ namespace Soarer.Settings
         }
 
         /// <summary>
-        /// Reads name.json in the current folder, where ReportException and Updater look too,
-        /// plain or encrypted for the current user. A missing or unreadable file gives a new T.
+        /// Reads name.json in the folder of Soarer.exe, which App makes the current folder, where
+        /// ReportException and Updater look too, plain or encrypted for the current user. A missing
+        /// or unreadable file gives a new T.
         /// </summary>
         public static T LoadSettings<T>(string name) where T : ISettings, new()
         {
             try
             {
-                var bytes = File.ReadAllBytes(name + ".json");
+                var bytes = File.ReadAllBytes(Path.Combine(StartupPath, name + ".json"));
                 var text = Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF', ' ', '\t', '\r', '\n');
                 // Plain settings are a JSON object; anything else is taken as encrypted.
                 if (!text.StartsWith("{"))
@@ -58,8 +59,8 @@ namespace Soarer.Settings
         }
 
         /// <summary>
-        /// Writes the settings to name.json in the current folder (the type name when no name is
-        /// given), encrypted with the current user's key when encrypt is set. Null is not saved.
+        /// Writes the settings to name.json in the folder of Soarer.exe (the type name when no name
+        /// is given), encrypted with the current user's key when encrypt is set. Null is not saved.
         /// </summary>
         public static void SaveSettings(ISettings settings, bool encrypt = false, string name = null)
         {
@@ -72,7 +73,7 @@ namespace Soarer.Settings
             {
                 bytes = ProtectedData.Protect(bytes, null, DataProtectionScope.CurrentUser);
             }
-            File.WriteAllBytes((name ?? settings.GetType().Name) + ".json", bytes);
+            File.WriteAllBytes(Path.Combine(StartupPath, (name ?? settings.GetType().Name) + ".json"), bytes);
         }
     }
 }

@@ -140,7 +140,11 @@ namespace Soarer
 			// A minimized saved state is restored as normal, so the window never opens minimized.
 			// Every other saved state is applied as saved.
 			placement.showCmd = (placement.showCmd == SW.SHOWMINIMIZED ? SW.SHOWNORMAL : placement.showCmd);
-			NativeMethods.SetWindowPlacement(handle, ref placement);
+			// Before the first close nothing was stored (showCmd 0), and WPF's own size stays.
+			if (placement.showCmd != SW.HIDE)
+			{
+				NativeMethods.SetWindowPlacement(handle, ref placement);
+			}
 		}
 
 		// メインウィンドウ表示時

@@ -118,7 +118,10 @@ namespace Soarer
 			wpl.length = Marshal.SizeOf(typeof(WINDOWPLACEMENT));
 			wpl.flags = 0;
 			wpl.showCmd = wpl.showCmd == SW.SHOWMINIMIZED ? SW.SHOWNORMAL : wpl.showCmd;
-			NativeMethods.SetWindowPlacement(hWnd, ref wpl);
+			// Before the first close nothing was stored (showCmd 0), and WPF's own size stays.
+			if (wpl.showCmd != SW.HIDE) {
+				NativeMethods.SetWindowPlacement(hWnd, ref wpl);
+			}
 			ApplicationHelper.DisableMaximizeButton(this);
 		}
 

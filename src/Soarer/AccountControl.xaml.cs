@@ -100,8 +100,10 @@ namespace Soarer
             Point dropPosition = e.GetPosition(ListBox);
             var item = e.Data.GetData(typeof(ListBoxItem)) as ListBoxItem;
             var listBoxItem = item.DataContext as Twitter.Account;
-            var list = ListBox.ItemsSource as System.Collections.ObjectModel.ObservableCollection<Twitter.Account>;
+            var list = ListBox.ItemsSource as Twitter.IndexObservableCollection<Twitter.Account>;
             int oldIndex = list.IndexOf(listBoxItem);
+            // Accounts.Index keeps pointing at the active account after the move.
+            var active = list.CurrentItem;
 
             int iRet;
             for (iRet = 0; iRet < list.Count; iRet++)
@@ -113,12 +115,14 @@ namespace Soarer
                     // Moving down shifts later items up by one after removal, so the target is one
                     // less; e.g. from 1 dropped above item 4 lands at 3.
                     list.Move(oldIndex, oldIndex < iRet ? iRet - 1 : iRet);
+                    list.Index = list.IndexOf(active);
                     return;
                 }
             }
             // Below every midpoint, the item goes to the end.
             var index = list.Count - 1;
             list.Move(oldIndex, index);
+            list.Index = list.IndexOf(active);
             return;
         }
 

@@ -676,9 +676,18 @@ namespace Soarer
 			{
 				AccountControl.ListBox.Items.MoveCurrentToNext();
 			}
+			// Accounts.Index keeps pointing at the active account. When that one is removed, the
+			// main window switches to the first remaining one; with none left, Index 0 makes the
+			// next added account current.
+			var active = Accounts.CurrentItem;
 			for (Int32 i = items.Count - 1; i >= 0; i--)
 			{
 				Accounts.Remove(items[i]);
+			}
+			Accounts.Index = Math.Max(0, Accounts.IndexOf(active));
+			if (items.Contains(active) && Accounts.Count > 0)
+			{
+				MainWindow.SwitchAccount(0, true);
 			}
 		}
 
@@ -700,11 +709,15 @@ namespace Soarer
 			this.Accounts.Move(index, index - 1);
 			AccountControl.ListBox.Items.MoveCurrentToPosition(index - 1);
 			AccountControl.ListBox.ScrollIntoView(AccountControl.ListBox.SelectedItem);
-			// Accounts.Index follows the moved account when it was the active one. Example: active
-			// at 2 moved up gives Index 1.
+			// Accounts.Index follows the active account, whether it was moved or swapped with.
+			// Example: active at 2 moved up gives Index 1.
 			if (index == Accounts.Index)
 			{
 				Accounts.Index = index - 1;
+			}
+			else if (index - 1 == Accounts.Index)
+			{
+				Accounts.Index = index;
 			}
 		}
 
@@ -728,6 +741,10 @@ namespace Soarer
 			if (index == Accounts.Index)
 			{
 				Accounts.Index = index + 1;
+			}
+			else if (index + 1 == Accounts.Index)
+			{
+				Accounts.Index = index;
 			}
 		}
 

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using TweetSharp;
@@ -81,7 +83,25 @@ namespace Soarer
 							this.Fail(userName, response.Error);
 							return;
 						}
-						this.MainWindow.Dispatcher.BeginInvoke(new Action(() =>
+						// As in MainWindow.LoadAccounts, the blocked and no-retweet lists that the
+						// stream filter reads are filled before Status becomes Succeeded.
+						var officialService = new Service { AccessToken = officialToken, Client = official };
+						Task.Factory.StartNew(() =>
+						{
+							var core = official.ListBlockedUserIds(new ListBlockedUserIdsOptions
+							{
+								Cursor = -1,
+							});
+							while (core != null && core.NextCursor != null)
+							{
+								this.Account.BlockingUsers.AddRange(core);
+								core = official.ListBlockedUserIds(new ListBlockedUserIdsOptions
+								{
+									Cursor = core.NextCursor,
+								});
+							}
+							this.Account.NoRetweetUsers = new List<long>(officialService.ListNoRetweets().ContentEntity);
+						}).ContinueWith((task) => this.MainWindow.Dispatcher.BeginInvoke(new Action(() =>
 						{
 							// An account removed from the list meanwhile is not brought back.
 							if (!this.MainWindow.Accounts.Contains(this.Account))
@@ -89,7 +109,7 @@ namespace Soarer
 								return;
 							}
 							this.Account.Soarer = new Service { AccessToken = soarerToken, Client = soarer };
-							this.Account.Official = new Service { AccessToken = officialToken, Client = official };
+							this.Account.Official = officialService;
 							this.Account.Status = LogInStatus.Succeeded;
 							this.Account.User = user;
 							// As in MainWindow.LoadAccounts: without a profile image URL, the
@@ -112,7 +132,7 @@ namespace Soarer
 								// ストリーミング接続取得
 								this.Account.StreamTimeline();
 							}
-						}));
+						})));
 					});
 				});
 			});

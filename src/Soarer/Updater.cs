@@ -21,7 +21,7 @@ namespace Soarer
 {
     public class Updater
     {
-        static string[] Files = { "Soarer.exe", "Ionic.Zip.dll" };
+        static string[] Files = { "Soarer.exe" };
 
         public static void Unzip(string path)
         {

@@ -1020,7 +1020,7 @@ namespace Soarer
 					}
 				}
 				// RT時に新着ツイートが来ると複数同じものが表示されるバグ対策
-				if (status.Body.RetweetedStatus != null)
+				if (tweet.Status.RetweetedStatus != null)
 				{
 					// Body.Id is the original tweet's id after parsing, so any copy of the same
 					// retweeted tweet already in the home list stops the insert.

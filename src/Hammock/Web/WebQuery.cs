@@ -54,7 +54,7 @@ namespace Hammock.Web
                 var http = web as HttpWebRequest;
                 if (onLine != null && http != null)
                 {
-                    // a stream holds its connection while it runs, so each one gets its own
+                    // A stream holds its connection while it runs, so each one gets its own.
                     http.ServicePoint.ConnectionLimit = int.MaxValue;
                 }
                 var signed = request.Files.Count > 0 ? new WebParameterCollection() : parameters;

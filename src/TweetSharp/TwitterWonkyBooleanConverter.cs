@@ -14,11 +14,11 @@ namespace TweetSharp
         /// <param name="serializer">The calling serializer.</param>
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            // Strings write "True" only for "0" and "False" otherwise, matching the inverted read.
+            // Strings write "True" only for "1" and "False" otherwise, matching the read.
             // Bools write their text form. Any other type writes nothing.
             if (value is string)
             {
-                var val = value.Equals("0");
+                var val = value.Equals("1");
                 writer.WriteValue(val.ToString());
             }
 
@@ -44,10 +44,10 @@ namespace TweetSharp
             }
 
             var value = reader.Value.ToString();
-            // Inverted rule: "0" reads as true, "1" as false, and other text goes to
+            // "1" reads as true, "0" as false, and other text goes to
             // Boolean.TryParse. For example "true" gives true, "False" gives false, and "yes"
             // gives false.
-            bool result = (value.Equals("0")) ? true : (!value.Equals("1") && TryConvertBool(value)) ? true : false ;
+            bool result = (value.Equals("1")) ? true : (!value.Equals("0") && TryConvertBool(value)) ? true : false ;
 
             return result;
         }

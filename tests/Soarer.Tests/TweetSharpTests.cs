@@ -370,7 +370,7 @@ namespace Soarer.Tests
             var converter = new TwitterWonkyBooleanConverter();
             Func<string, bool?> read = json => JsonConvert.DeserializeObject<bool?>(json, converter);
             Assert.Null(read("null"));
-            Assert.Equal(new bool?[] { true, false, true, false, false, false },
+            Assert.Equal(new bool?[] { false, true, true, false, false, true },
                 new[] { "'0'", "'1'", "'true'", "'False'", "'yes'", "1" }.Select(j => read(J(j))));
             Assert.Equal("\"False\"", JsonConvert.SerializeObject(false, converter));
             Assert.True(converter.CanConvert(typeof(bool?)));

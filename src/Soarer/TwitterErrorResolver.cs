@@ -171,8 +171,8 @@ namespace Soarer
         public static void ShowErrorMessage(TwitterError error, string title, string mainInstruction, MainWindow mainWindow, Window owner = null)
         {
             // 89 is InvalidOrExpiredToken. It gets the re-register prompt instead of a plain box.
-            // error must not be null here, although GetMessage accepts null.
-            if (error.Code == 89)
+            // A null error shows GetMessage's unknown-error text.
+            if (error != null && error.Code == 89)
             {
                 RequireReregister(error, title, mainInstruction, GetMessage(error), mainWindow, owner);
                 return;

@@ -91,13 +91,14 @@ namespace Soarer
                     AeroBusy.IsAeroBusy = false;
                     LoadingImage.Visibility = System.Windows.Visibility.Hidden;
 
-                    if (response.ContentEntity != null)
+                    // response stays null when the request threw before it was assigned.
+                    if (response != null && response.ContentEntity != null)
                     {
                         this.User = new Soarer.Twitter.User() { Body = response.ContentEntity };
                     }
                     else
                     {
-                        var error = response.ErrorContentEntity as TwitterError;
+                        var error = response == null ? null : response.ErrorContentEntity as TwitterError;
                         TwitterErrorResolver.ShowErrorMessage(error, "エラー", "プロフィールを取得できませんでした", MainWindow, this);
                         return;
                     }
@@ -545,14 +546,16 @@ namespace Soarer
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (response.ContentEntity != null)
+                    // A request that threw gives a null response, shown as an unknown error.
+                    if (response != null && response.ContentEntity != null)
                     {
                         User.Body.IsFollowing = !User.Body.IsFollowing;
-                        Friendship.Relationship.Source.IsBlocking = false;
+                        if (Friendship != null)
+                            Friendship.Relationship.Source.IsBlocking = false;
                     }
-                    else if(response.ErrorContentEntity is TwitterError)
+                    else if(response == null || response.ErrorContentEntity is TwitterError)
                     {
-                        TwitterErrorResolver.ShowErrorMessage(response.ErrorContentEntity as TwitterError, "エラー", string.Format(message, User.Body.ScreenName), MainWindow, this);
+                        TwitterErrorResolver.ShowErrorMessage(response == null ? null : response.ErrorContentEntity as TwitterError, "エラー", string.Format(message, User.Body.ScreenName), MainWindow, this);
                     }
 
                     FollowButton.Content = DependencyProperty.UnsetValue;
@@ -576,7 +579,7 @@ namespace Soarer
                 })
                 .ContinueWith(task =>
                 {
-                    action(task.Result, "@{0} さんのフォローを解除できません。");
+                    action(task.IsFaulted ? null : task.Result, "@{0} さんのフォローを解除できません。");
                 });
             }
             else
@@ -589,7 +592,7 @@ namespace Soarer
                 })
                 .ContinueWith(task =>
                 {
-                    action(task.Result, "@{0} さんをフォローできません。");
+                    action(task.IsFaulted ? null : task.Result, "@{0} さんをフォローできません。");
                 });
             }
 
@@ -608,18 +611,19 @@ namespace Soarer
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (response.ContentEntity != null)
+                    if (response != null && response.ContentEntity != null)
                     {
-                        Friendship.Relationship.Source.IsBlocking = !Friendship.Relationship.Source.IsBlocking;
+                        if (Friendship != null)
+                            Friendship.Relationship.Source.IsBlocking = !Friendship.Relationship.Source.IsBlocking;
 
                         MessageBoxHelper.Show(this, this.Title, string.Format(message, User.Body.ScreenName), null, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     }
-                    else if (response.ErrorContentEntity is TwitterError)
+                    else if (response == null || response.ErrorContentEntity is TwitterError)
                     {
-                        TwitterErrorResolver.ShowErrorMessage(response.ErrorContentEntity as TwitterError, "エラー", string.Format(errorMessage, User.Body.ScreenName), MainWindow, this);
+                        TwitterErrorResolver.ShowErrorMessage(response == null ? null : response.ErrorContentEntity as TwitterError, "エラー", string.Format(errorMessage, User.Body.ScreenName), MainWindow, this);
                     }
 
-                    var blocking = Friendship.Relationship.Source.IsBlocking;
+                    var blocking = Friendship == null ? null : Friendship.Relationship.Source.IsBlocking;
                     if (blocking != null && (bool)blocking)
                     {
                         User.Body.IsFollowing = false;
@@ -632,7 +636,8 @@ namespace Soarer
                 }));
             };
 
-            var blocking = Friendship.Relationship.Source.IsBlocking;
+            // Before the friendship has loaded, the menu offers blocking, and so does this.
+            var blocking = Friendship == null ? null : Friendship.Relationship.Source.IsBlocking;
             if (blocking != null && (bool)blocking)
             {
                 Task.Factory.StartNew(() =>
@@ -643,7 +648,7 @@ namespace Soarer
                 })
                 .ContinueWith(task =>
                 {
-                    action(task.Result, "@{0} さんへのブロックを解除しました", "@{0} さんへのブロックを解除できません");
+                    action(task.IsFaulted ? null : task.Result, "@{0} さんへのブロックを解除しました", "@{0} さんへのブロックを解除できません");
                 });
             }
             else
@@ -661,7 +666,7 @@ namespace Soarer
                 })
                 .ContinueWith(task =>
                 {
-                    action(task.Result, "@{0} さんをブロックしました", "@{0} さんをブロックできません");
+                    action(task.IsFaulted ? null : task.Result, "@{0} さんをブロックしました", "@{0} さんをブロックできません");
                 });
             }
 
@@ -691,17 +696,20 @@ namespace Soarer
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (task.Result.ContentEntity != null)
+                    if (!task.IsFaulted && task.Result.ContentEntity != null)
                     {
-                        Friendship.Relationship.Source.IsBlocking = true;
                         User.Body.IsFollowing = false;
-                        Friendship.Relationship.Source.FollowedBy = false;
-                        RefreshFollowedByTextBlock();
+                        if (Friendship != null)
+                        {
+                            Friendship.Relationship.Source.IsBlocking = true;
+                            Friendship.Relationship.Source.FollowedBy = false;
+                            RefreshFollowedByTextBlock();
+                        }
                         MessageBoxHelper.Show(this, this.Title, string.Format("@{0} さんをスパムとして報告しました", User.Body.ScreenName), null, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     }
-                    else if (task.Result.ErrorContentEntity is TwitterError)
+                    else if (task.IsFaulted || task.Result.ErrorContentEntity is TwitterError)
                     {
-                        TwitterErrorResolver.ShowErrorMessage(task.Result.ErrorContentEntity as TwitterError, "エラー", string.Format("@{0} さんをスパムとして報告できません", User.Body.ScreenName), MainWindow, this);
+                        TwitterErrorResolver.ShowErrorMessage(task.IsFaulted ? null : task.Result.ErrorContentEntity as TwitterError, "エラー", string.Format("@{0} さんをスパムとして報告できません", User.Body.ScreenName), MainWindow, this);
                     }
 
                     FollowButton.Content = DependencyProperty.UnsetValue;

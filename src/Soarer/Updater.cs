@@ -23,7 +23,7 @@ namespace Soarer
     {
         static string[] Files = { "Soarer.exe" };
 
-        public static void Unzip(string path)
+        public static bool Unzip(string path)
         {
             try
             {
@@ -32,8 +32,9 @@ namespace Soarer
                     zipFile.ExtractExistingFile = ExtractExistingFileAction.DoNotOverwrite;
                     zipFile.ExtractAll(Utilities.StartupPath);
                 }
+                return true;
             }
-            catch { }
+            catch { return false; }
         }
 
         public static void CheckForUpdate(MainWindow MainWindow)
@@ -146,14 +147,31 @@ namespace Soarer
                     };
                     wc.DownloadFileCompleted += (sender, e) =>
                     {
+                        wc.Dispose();
                         if (!e.Cancelled && e.Error == null)
                         {
                             Directory.CreateDirectory("old_version");
                             foreach (var file in Files)
                             {
                                 File.Move(file, "old_version\\" + file);                            }
-                            Unzip("update.zip");
+                            var extracted = Unzip("update.zip");
                             File.Delete("update.zip");
+                            // When extraction fails, the moved files are put back and the failure is shown.
+                            if (!extracted)
+                            {
+                                foreach (var file in Files)
+                                {
+                                    File.Copy("old_version\\" + file, file, true);
+                                }
+                                options.Callback = null;
+                                options.Content = "アップデートファイルを展開できませんでした。";
+                                options.CustomButtons = new[] { "キャンセル" };
+                                options.MainIcon = VistaTaskDialogIcon.Error;
+                                options.MainInstruction = "アップデートに失敗しました";
+                                options.ShowProgressBar = false;
+                                TaskDialog.Show(options);
+                                return;
+                            }
 
                             options.Callback = null;
                             options.Content = "アップデートは Soarer の再起動後に適用されます。";

@@ -459,7 +459,7 @@ namespace Soarer
 				var xml = new XmlDocument();
 				// With no resolver, external DTDs and entities are not fetched while parsing.
 				xml.XmlResolver = null;
-				xml.LoadXml(e.Result);
+				try { xml.LoadXml(e.Result); } catch (XmlException) { return; }
 				var node = xml.SelectSingleNode("//thumbnail_url");
 				if (node == null) return;
 				var i = node.InnerText;
@@ -525,8 +525,8 @@ namespace Soarer
 
 		/// <summary>
 		/// Scrapes the GIF thumbnail, the mp4 source and its size from the media page. The link Tag
-		/// must be VideoPreviewData whose GifData is set. int.Parse throws if the size attributes
-		/// are missing.
+		/// must be VideoPreviewData whose GifData is set. When the size attributes are missing, the
+		/// Tag is left as it is.
 		/// </summary>
 		private void GetTwitterGifImage(Image image, string url, Hyperlink link)
 		{
@@ -537,7 +537,7 @@ namespace Soarer
 				var src = Regex.Match(e.Result, "<img src=\"([a-zA-Z0-9:\\/\\.\\-_]+)\" class=\"animated-gif-thumbnail\"").Groups[1].Value;
 				var mp4 = Regex.Match(e.Result, "<source video-src=\"([a-zA-Z0-9:\\/\\.\\-_]+)\" type=\"video/mp4\"").Groups[1].Value;
 				var m = Regex.Match(e.Result, "class=\"animated-gif\" data-height=\"(?<h>\\d+)\" data-width=\"(?<w>\\d+)\"");
-				if (link != null) {
+				if (link != null && m.Success) {
 					((Twitter.VideoPreviewData)link.Tag).Url = mp4;
 					((Twitter.VideoPreviewData)link.Tag).GifData.Width = int.Parse(m.Groups["w"].Value);
 					((Twitter.VideoPreviewData)link.Tag).GifData.Height = int.Parse(m.Groups["h"].Value);
@@ -585,7 +585,8 @@ namespace Soarer
 					}
 				} catch {}
 			}).ContinueWith(task => {
-				redirectedUri = redirectedUri ?? "";
+				// Without a redirect target, the link keeps its short URL and the placeholder.
+				if (string.IsNullOrEmpty(redirectedUri)) return;
 				// image and hyperlink belong to the UI thread, so the work is posted to their
 				// dispatcher.
 				image.Dispatcher.BeginInvoke(new Action(() =>

@@ -153,14 +153,17 @@ namespace Soarer
         doc.XmlResolver = null;
         doc.LoadXml(e.Result);
 
+        // An error document without a title keeps the constructor's title.
         switch (_previewData.Service)
         {
           case WebService.YouTube:
-            Title = "YouTube: " + doc.GetElementsByTagName("title")[0].InnerText;
+            if (doc.GetElementsByTagName("title").Count > 0)
+              Title = "YouTube: " + doc.GetElementsByTagName("title")[0].InnerText;
             break;
           case WebService.NicoVideo:
           case WebService.NicoVideoApi:
-            Title = "ニコニコ動画: " + doc.SelectSingleNode("//title").InnerText;
+            if (doc.SelectSingleNode("//title") != null)
+              Title = "ニコニコ動画: " + doc.SelectSingleNode("//title").InnerText;
             break;
         }
       };

@@ -540,13 +540,16 @@ namespace Soarer
 						// name, so it can still be listed and named in the error message.
 						if (user == null)
 						{
-							accountList[index].Status = LogInStatus.Failed;
 							accountList[index].User = new TwitterUser { Id = id, ScreenName = screenName };
-							failedList.Add(new TwitterErrorWithScreenName
+							lock (failedList)
 							{
-								Error = response.Error,
-								ScreenName = screenName
-							});
+								failedList.Add(new TwitterErrorWithScreenName
+								{
+									Error = response.Error,
+									ScreenName = screenName
+								});
+							}
+							accountList[index].Status = LogInStatus.Failed;
 							return;
 						}
 						// The blocked and no-retweet lists are filled before Status becomes
@@ -766,6 +769,9 @@ namespace Soarer
 					if (response.Error != null)
 					{
 						this.ViewControl1.ListBox.Type = TimelineTreeView.TimelineType.Timeline;
+						this.AeroBusy.IsAeroBusy = false;
+						this.AccountImage.Stretch = Stretch.Uniform;
+						this.AccountImage.Source = this.Accounts.CurrentItem.Image;
 						TwitterErrorResolver.ShowErrorMessage(response.Error, "Soarer for Windows", "タイムラインを取得できません", this);
 						return;
 					}
@@ -878,7 +884,7 @@ namespace Soarer
 			// text becomes ClientName, so <a href="u">App</a> gives "App" and u.
 			var groups = Regex.Match(html, "href=\\\"(.+?)\\\"").Groups;
 			target.ClientName = Regex.Replace(html, "<(\"[^\"]*\"|'[^']*'|[^'\">])*>", "");
-			target.ClientLink = groups.Count > 1 ? new Uri(groups[1].Value) : null;
+			target.ClientLink = groups[1].Success ? new Uri(groups[1].Value) : null;
 			return target;
 		}
 
@@ -1348,16 +1354,12 @@ namespace Soarer
 			else if (key == System.Windows.Input.Key.A)
 			{
 				e.Handled = true;
-				SwitchViewControl(1);
-				ViewHyperlink1.SetResourceReference(TextElement.ForegroundProperty, "ViewBarForeground");
-				ViewHyperlink2.SetResourceReference(TextElement.ForegroundProperty, "ViewBarSelectedForeground");
+				this.ViewHyperlink2_Click(sender, e);
 			}
 			else if (key == System.Windows.Input.Key.T)
 			{
 				e.Handled = true;
-				SwitchViewControl(2);
-				ViewHyperlink1.SetResourceReference(TextElement.ForegroundProperty, "ViewBarSelectedForeground");
-				ViewHyperlink2.SetResourceReference(TextElement.ForegroundProperty, "ViewBarForeground");
+				this.ViewHyperlink1_Click(sender, e);
 			}
 		}
 

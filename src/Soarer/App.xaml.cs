@@ -29,7 +29,8 @@ namespace Soarer
     {
       // ExceptionObject need not be an Exception, and in that case the cast passes null.
       ReportException.ReportUnhandledException(e.ExceptionObject as Exception);
-      Shutdown();
+      // This runs on the failing thread, and Shutdown must run on the application's own.
+      Dispatcher.Invoke(new Action(() => Shutdown()));
     }
   }
 }

@@ -41,6 +41,13 @@ namespace Soarer
         /// <param name="document">新しいFlowDocument</param>
         public void UpdateDocument(FlowDocumentScrollViewer sender, FlowDocument document)
         {
+            // A null Source clears the document.
+            if (document == null)
+            {
+                this.Document = null;
+                return;
+            }
+
             // document.ContextMenuがnullになっていて、もともと設定されていたContextMenuが無効になってしまうため、上書きする
             document.ContextMenu = sender.ContextMenu;
 

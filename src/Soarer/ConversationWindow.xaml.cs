@@ -44,11 +44,12 @@ namespace Soarer
             this.TimelineControl.ListBox.SetResourceReference(ListBox.BackgroundProperty, "ControlBackground");
             ScrollViewer.SetVerticalScrollBarVisibility(this.TimelineControl.ListBox, ScrollBarVisibility.Auto);
             // Ticks every second at DataBind priority and runs RefreshTime, so the relative times
-            // in the list get recomputed.
+            // in the list get recomputed, until the window is closed.
             DispatcherTimer timer = new DispatcherTimer(DispatcherPriority.DataBind);
             timer.Interval = TimeSpan.FromSeconds(1);
             timer.Tick += new EventHandler(RefreshTime);
             timer.Start();
+            this.Closed += (_sender, _e) => timer.Stop();
 
             // The conversation is fetched off the UI thread, using the current account's Official
             // and the tweet id. The continuation goes back through the Dispatcher because controls

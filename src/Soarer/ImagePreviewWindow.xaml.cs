@@ -81,10 +81,16 @@ namespace Soarer
             if (msg == WM_HSCROLL)
             {
                 const int SB_LINELEFT = 0;
-                // Any scroll code other than SB_LINELEFT is treated as a step right of 12.
-                var delta = (LoWord(wParam.ToInt32()) == SB_LINELEFT) ? -12 : 12;
-                ScrollViewer.ScrollToHorizontalOffset(ScrollViewer.HorizontalOffset + delta);
-                handled = true;
+                const int SB_LINERIGHT = 1;
+                // Only the line codes step, by 12 either way; page, thumb and end-scroll codes
+                // move nothing.
+                var code = LoWord(wParam.ToInt32());
+                if (code == SB_LINELEFT || code == SB_LINERIGHT)
+                {
+                    var delta = (code == SB_LINELEFT) ? -12 : 12;
+                    ScrollViewer.ScrollToHorizontalOffset(ScrollViewer.HorizontalOffset + delta);
+                    handled = true;
+                }
             }
 
             return (IntPtr)0;

@@ -158,9 +158,11 @@ namespace Soarer
 					AccountImage.Source = MainWindow.Accounts[CurrentAccountIndex].Image;
 				}
 			};
-			// The handler is never detached, so it keeps this window reachable from the account
-			// collection after the window closes.
-			MainWindow.Accounts.CollectionChanged += react;
+			// The handler is detached from the same collection when the window closes, so a closed
+			// window is not kept reachable from it.
+			var accounts = MainWindow.Accounts;
+			accounts.CollectionChanged += react;
+			this.Closed += (_sender, _e) => accounts.CollectionChanged -= react;
 			react(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 			TweetTextBox.Focus();
 		}
@@ -393,9 +395,8 @@ namespace Soarer
 					e.Handled = true;
 					var pos = TweetTextBox.SelectionStart;
 					TweetTextBox.Text = TweetTextBox.Text.Insert(pos, "\r\n");
-					// One is added to the caret so it lands between CR and LF rather than after
-					// the whole line break.
-					TweetTextBox.SelectionStart = Math.Max(0, pos) + 1;
+					// The caret lands after the whole line break.
+					TweetTextBox.SelectionStart = Math.Max(0, pos) + 2;
 				}
 				break;
 			case ShortcutKeyType.CtrlEnter:
@@ -454,6 +455,8 @@ namespace Soarer
 			}
 
 			TweetTextBox.Clear();
+			// A failed send restores the text as typed, without the template added below.
+			var typedText = text;
 			if (MainWindow.Settings.General.Template.Position != PositionType.None) {
 				string separator = "";
 				switch (MainWindow.Settings.General.Template.Separator) {
@@ -540,7 +543,7 @@ namespace Soarer
 						if (task.Result == null || task.Result.ErrorContentEntity != null) {
 							TaskbarItem.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Error;
 							// 入力された情報を戻す
-							TweetTextBox.Text += text;
+							TweetTextBox.Text += typedText;
 							Array.ForEach(files, file => AddImage(file));
 							CountTweetLength(); // これをやらないと編集可能になっているのに [Send] ボタン押下が死ぬ
 							if (task.Result != null && task.Result.ErrorContentEntity is TwitterError) {
@@ -928,9 +931,8 @@ namespace Soarer
 			} else if (e.Data.GetDataPresent("UniformResourceLocator")) { // URLドロップだった場合
 				e.Effects = e.AllowedEffects & DragDropEffects.Link;
 			} else if (!e.Data.GetDataPresent(DataFormats.Text)) { // テキストデータではない場合
-				// Non-text, non-file data is given All here, even though DragEnter reported None
-				// for the same data.
-				e.Effects = DragDropEffects.All;
+				// Non-text, non-file data gets None, as in DragEnter.
+				e.Effects = DragDropEffects.None;
 			} else {
 				return;
 			}

@@ -159,6 +159,8 @@ namespace Soarer
 			}
 
 			Accounts.CollectionChanged += Accounts_CollectionChanged;
+			// The main window's collection outlives this dialog, so the handler leaves it on close.
+			this.Closed += (_sender, _e) => Accounts.CollectionChanged -= Accounts_CollectionChanged;
 			AccountControl.ListBox.SelectionChanged += AccountControlListBox_SelectionChanged;
 			// Index 0 is already in view, so scrolling is only needed for a later selection.
 			if (this.AccountControl.ListBox.SelectedIndex > 0)
@@ -774,11 +776,13 @@ namespace Soarer
 		private void AccountReLogInButton_Click(object sender, RoutedEventArgs e)
 		{
 			// Saves the current account list, then makes the main window reload it, and rebinds
-			// this dialog to the main window's new Accounts collection.
+			// this dialog and its change handler to the main window's new Accounts collection.
 			Utilities.SaveSettings(AccountSettings.SaveAccountSettings(Accounts), MainWindow.Settings.General.EncryptAccountSettings);
 			MainWindow.LoadAccountSettings();
 			MainWindow.LoadAccounts();
+			Accounts.CollectionChanged -= Accounts_CollectionChanged;
 			Accounts = MainWindow.Accounts;
+			Accounts.CollectionChanged += Accounts_CollectionChanged;
 		}
 
 		#endregion

@@ -99,6 +99,12 @@ namespace Soarer
             set
             {
                 SetValue(VerticalScrollOffsetProperty, value);
+                // An unchanged stored value raises no change callback, so the ScrollViewer is
+                // moved here too.
+                if (ScrollViewer != null)
+                {
+                    ScrollViewer.ScrollToVerticalOffset(value);
+                }
             }
         }
     }

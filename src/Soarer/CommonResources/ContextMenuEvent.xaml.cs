@@ -97,9 +97,9 @@ namespace Soarer.CommonResources
         {
             var item = sender as MenuItem;
             var viewr = GetSourceElementFromMenuItem(item).Parent as FlowDocumentScrollViewer;
-            // Newlines are removed and the ends trimmed so a selection spanning lines becomes one
-            // mute keyword; an empty selection yields an empty string.
-            var text = new TextRange(viewr.Selection.Start, viewr.Selection.End).Text.Replace("\n", "").Trim();
+            // Line breaks (CR and LF) are removed and the ends trimmed so a selection spanning lines
+            // becomes one mute keyword; an empty selection yields an empty string.
+            var text = new TextRange(viewr.Selection.Start, viewr.Selection.End).Text.Replace("\r", "").Replace("\n", "").Trim();
             var window = new SettingWindow(Application.Current.MainWindow as MainWindow, SettingWindow.Category.Mute);
             window.Owner = Application.Current.MainWindow;
             window.KeywordMuteTextBox.AppendText(text);

@@ -89,6 +89,7 @@ namespace Soarer.Themes {
 					dics.Remove(_dic);
 				}
 				dics.Add(value);
+				_Dictionary = value;
 			}
 		}
 

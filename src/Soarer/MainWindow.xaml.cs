@@ -537,7 +537,8 @@ namespace Soarer
 					}, (user, response) =>
 					{
 						// A failed account keeps a minimal user holding the saved id and screen
-						// name, so it can still be listed and named in the error message.
+						// name, so it can still be listed and named in the error message. The
+						// error is listed before Status turns Failed, which ends the wait below.
 						if (user == null)
 						{
 							accountList[index].User = new TwitterUser { Id = id, ScreenName = screenName };

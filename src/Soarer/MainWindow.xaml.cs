@@ -659,7 +659,7 @@ namespace Soarer
 						}
 						// When any failure has code 89, the re-registration prompt is shown. It
 						// gets the first such error and the full combined message.
-						var error89 = failedList.Where(x => x.Error.Code == 89);
+						var error89 = failedList.Where(x => x.Error.Code == (int)TwitterErrorResolver.ErrorCodes.InvalidOrExpiredToken);
 						if (error89.Count() > 0)
 						{
 							TwitterErrorResolver.RequireReregister(error89.Select(x => x.Error).First(), this.Title, "ログインに失敗しました", error, this);

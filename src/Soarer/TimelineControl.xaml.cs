@@ -254,7 +254,7 @@ namespace Soarer {
 			var result = new Action<TwitterStatus, TwitterResponse>((_result, response) => {
 				if (response.Error != null) {
 					// すでにお気に入りに登録されていた時は無視し、それ以外のエラーのときは各種表示
-					if (response.Error.Code == 139) {
+					if (response.Error.Code == (int)TwitterErrorResolver.ErrorCodes.AlreadyFavoritedThisStatus) {
 						return;
 					}
 					TwitterErrorResolver.ShowErrorMessage(response.Error, "Soarer for Windows", "ツイートをお気に入りに登録または解除できません", MainWindow);

@@ -559,19 +559,19 @@ namespace Soarer
 						Task.Factory.StartNew(() =>
 						{
 							// ブロックしている全てのユーザーのリストを取得が必要
-							var core = accountList[index].Official.Client.ListBlockedUserIds(new ListBlockedUserIdsOptions
+							var blockedIds = accountList[index].Official.Client.ListBlockedUserIds(new ListBlockedUserIdsOptions
 							{
 								Cursor = -1,
 							});
-							while (core != null && core.NextCursor != null)
+							while (blockedIds != null && blockedIds.NextCursor != null)
 							{
-								if (core != null)
+								if (blockedIds != null)
 								{
-									accountList[index].BlockingUsers.AddRange(core);
+									accountList[index].BlockingUsers.AddRange(blockedIds);
 								}
-								core = accountList[index].Official.Client.ListBlockedUserIds(new ListBlockedUserIdsOptions
+								blockedIds = accountList[index].Official.Client.ListBlockedUserIds(new ListBlockedUserIdsOptions
 								{
-									Cursor = core.NextCursor,
+									Cursor = blockedIds.NextCursor,
 								});
 							}
 							accountList[index].NoRetweetUsers = new List<long>(accountList[index].Official.ListNoRetweets().ContentEntity);

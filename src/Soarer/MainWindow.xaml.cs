@@ -904,7 +904,7 @@ namespace Soarer
 			// into each status.
 			if (activity.Action == "favorite")
 			{
-				var backup = new List<Status>();
+				var statuses = new List<Status>();
 				foreach (ITwitterModel target in activity.Targets)
 				{
 					var status = this.ParseTwitterStatus(target as TwitterStatus);
@@ -914,13 +914,13 @@ namespace Soarer
 					};
 					status.Event.Sources = new List<TwitterUser>();
 					status.Event.Sources.AddRange(activity.Sources);
-					backup.Add(status);
+					statuses.Add(status);
 				}
-				return backup.ToArray();
+				return statuses.ToArray();
 			}
 			if (activity.Action == "retweet")
 			{
-				var backup = new List<Status>();
+				var statuses = new List<Status>();
 				foreach (TwitterStatus target in activity.TargetObjects)
 				{
 					var status = this.ParseTwitterStatus(target);
@@ -930,9 +930,9 @@ namespace Soarer
 					};
 					status.Event.Sources = new List<TwitterUser>();
 					status.Event.Sources.AddRange(activity.Sources);
-					backup.Add(status);
+					statuses.Add(status);
 				}
-				return backup.ToArray();
+				return statuses.ToArray();
 			}
 			// Reply and mention keep only the first target. Any other action returns null, which
 			// the caller skips.

@@ -163,11 +163,11 @@ namespace Soarer
 				DesignTheme.Dictionary = DesignTheme.GetDictionary("Design_Dark.xaml");
 			}
 			// 前回終了時に送れなかったエラー情報
-			var ls = Soarer.Settings.Utilities.LoadSettings<ReportException>(Properties.Resources.LastExceptionFileName);
+			var lastException = Soarer.Settings.Utilities.LoadSettings<ReportException>(Properties.Resources.LastExceptionFileName);
 			// An error report left by the previous run is sent only when it holds exception text.
-			if (ls != null && !string.IsNullOrEmpty(ls.Exception))
+			if (lastException != null && !string.IsNullOrEmpty(lastException.Exception))
 			{
-				ReportException.ReportError(ls);
+				ReportException.ReportError(lastException);
 			}
 			// 時間表示を更新
 			var timer = new DispatcherTimer(DispatcherPriority.DataBind);

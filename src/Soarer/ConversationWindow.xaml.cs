@@ -87,10 +87,10 @@ namespace Soarer
         /// </summary>
         private void RefreshTime(object sender, EventArgs e)
         {
-            int m = DateTime.Now.Second % 2 == 0 ? 1 : -1;
+            int offset = DateTime.Now.Second % 2 == 0 ? 1 : -1;
             foreach (var status in this.TimelineControl.ListBox.Items)
             {
-                (status as Twitter.Status).Body.CreatedDate = (status as Twitter.Status).Body.CreatedDate.AddMilliseconds(m);
+                (status as Twitter.Status).Body.CreatedDate = (status as Twitter.Status).Body.CreatedDate.AddMilliseconds(offset);
             }
         }
     }

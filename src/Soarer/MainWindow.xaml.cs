@@ -192,14 +192,14 @@ namespace Soarer
 			// Adds +1 ms on even seconds and -1 ms on odd seconds. Each tick writes a changed
 			// CreatedDate, and the offsets cancel over pairs of ticks instead of piling up in one
 			// direction.
-			var op = DateTime.Now.Second % 2 == 0 ? 1 : -1;
+			var offset = DateTime.Now.Second % 2 == 0 ? 1 : -1;
 			foreach (Status status in Accounts.CurrentItem.Lists.CurrentItem[0])
 			{
-				status.Body.CreatedDate = status.Body.CreatedDate.AddMilliseconds(op);
+				status.Body.CreatedDate = status.Body.CreatedDate.AddMilliseconds(offset);
 			}
 			foreach (Status status in Accounts.CurrentItem.Lists.CurrentItem[1])
 			{
-				status.Body.CreatedDate = status.Body.CreatedDate.AddMilliseconds(op);
+				status.Body.CreatedDate = status.Body.CreatedDate.AddMilliseconds(offset);
 			}
 		}
 

@@ -1052,14 +1052,14 @@ namespace Soarer
 				if (tweet.Status.RetweetedStatus != null && tweet.Status.RetweetedStatus.User.ScreenName == account.User.ScreenName)
 				{
 					// アクティビティにツイートを流す
-					var _tweet = new TwitterUserStreamEvent(new TwitterUserStreamEventBase
+					var retweetEvent = new TwitterUserStreamEvent(new TwitterUserStreamEventBase
 					{
 						CreatedDate = tweet.CreatedDate,
 						Event = "retweet",
 						Source = tweet.Status.User,
 					});
-					_tweet.TargetObject = tweet.Status.RetweetedStatus;
-					var sentEventArgs = this.ParseTwitterUserStreamEvent(_tweet);
+					retweetEvent.TargetObject = tweet.Status.RetweetedStatus;
+					var eventStatus = this.ParseTwitterUserStreamEvent(retweetEvent);
 					if (!c2)
 					{
 						account.Lists.CurrentItem.NotifyCount++;
@@ -1069,7 +1069,7 @@ namespace Soarer
 					{
 						this.ViewControl2.IsAllowedScrolling = false;
 					}
-					account.Lists.CurrentItem[1].Insert(0, sentEventArgs);
+					account.Lists.CurrentItem[1].Insert(0, eventStatus);
 					if (c2)
 					{
 						this.Dispatcher.BeginInvoke(new Action(() => this.ViewControl2.IsAllowedScrolling = true), DispatcherPriority.Loaded);
@@ -1130,7 +1130,7 @@ namespace Soarer
 						{
 							if (target.User.ScreenName == account.User.ScreenName)
 							{
-								var sentEventArgs = this.ParseTwitterUserStreamEvent(streamEvent);
+								var eventStatus = this.ParseTwitterUserStreamEvent(streamEvent);
 								// アクティビティにツイートを流す
 								if (!c2)
 								{
@@ -1141,7 +1141,7 @@ namespace Soarer
 								{
 									this.ViewControl2.IsAllowedScrolling = false;
 								}
-								account.Lists.CurrentItem[1].Insert(0, sentEventArgs);
+								account.Lists.CurrentItem[1].Insert(0, eventStatus);
 								if (c2)
 								{
 									this.Dispatcher.BeginInvoke(new Action(() => this.ViewControl2.IsAllowedScrolling = true), DispatcherPriority.Loaded);

@@ -180,13 +180,13 @@ namespace Soarer
 			// The image strip's full extent and the reply view are subtracted before the placement
 			// is saved, so the stored height is that of the bare window. They are added back when
 			// content appears.
-			var ActualHeight = ImagesListBox.ActualHeight;
+			var actualHeight = ImagesListBox.ActualHeight;
 			if (VisualTreeHelper.GetChildrenCount(ImagesListBox) > 0) {
 				var ic = VisualTreeHelper.GetChild(ImagesListBox, 0);
 				var svh = VisualTreeHelper.GetChild(ic, 0) as ScrollViewer;
-				ActualHeight = svh.ExtentHeight;
+				actualHeight = svh.ExtentHeight;
 			}
-			Height -= ActualHeight + ReplyViewControl.ActualHeight;
+			Height -= actualHeight + ReplyViewControl.ActualHeight;
 
 			var wpl = new WINDOWPLACEMENT();
 			var hWnd = new WindowInteropHelper(this).Handle;

@@ -796,8 +796,8 @@ namespace Soarer
 		{
 			// The first visual child is assumed to be the Border of the ListBox template, with the
 			// ScrollViewer inside it. Wheel movement scrolls the strip horizontally.
-			var wrapPanel = VisualTreeHelper.GetChild(sender as ListBox, 0) as Border;
-			var scrollViewer = VisualTreeHelper.GetChild(wrapPanel, 0) as ScrollViewer;
+			var border = VisualTreeHelper.GetChild(sender as ListBox, 0) as Border;
+			var scrollViewer = VisualTreeHelper.GetChild(border, 0) as ScrollViewer;
 			if (e.Delta > 0) {
 				scrollViewer.LineLeft();
 			} else {

@@ -345,23 +345,23 @@ namespace Soarer
 			// StringInfo counts text elements, not UTF-16 chars, so a surrogate pair or a base
 			// character with combining marks counts as one.
 			var si = new StringInfo(s);
-			int i = 140 - si.LengthInTextElements;
+			int remaining = 140 - si.LengthInTextElements;
 			// Each attached image is charged as one t.co link plus a separating space. With the
 			// 22-character placeholder, two images cost (22 + 1) * 2 = 46 characters.
-			i -= ("http://t.co/XXXXXXXXXX".Length + 1) * ImagesListBox.Items.Count; // 画像の枚数分カウント削る
-			CounterTextBlock.Text = i.ToString();
-			if (i < 0) {
+			remaining -= ("http://t.co/XXXXXXXXXX".Length + 1) * ImagesListBox.Items.Count; // 画像の枚数分カウント削る
+			CounterTextBlock.Text = remaining.ToString();
+			if (remaining < 0) {
 				CounterTextBlock.Foreground = Brushes.Firebrick;
-			} else if (i < 20) {
+			} else if (remaining < 20) {
 				CounterTextBlock.Foreground = Brushes.DarkRed;
-			} else if (i < 40) {
+			} else if (remaining < 40) {
 				CounterTextBlock.Foreground = new SolidColorBrush(Color.FromRgb(0x69, 0x1E, 0x1E));  // CounterTextBlock は背景画像があり、ダークモードに対応できないので、個別に設定
 			} else {
 				CounterTextBlock.SetResourceReference(TextBlock.ForegroundProperty, "TextBoxForeground");
 			}
 			// Sending is blocked when over the limit and also when exactly 140 remain, which means
 			// nothing counted at all.
-			SendButton.IsEnabled = i >= 0 && i != 140;
+			SendButton.IsEnabled = remaining >= 0 && remaining != 140;
 			// Whitespace-only text with no images also keeps Send disabled.
 			if (String.IsNullOrWhiteSpace(s) && ImagesListBox.Items.Count == 0) {
 				SendButton.IsEnabled = false;

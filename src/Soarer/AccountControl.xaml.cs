@@ -99,9 +99,9 @@ namespace Soarer
 
             Point dropPosition = e.GetPosition(ListBox);
             var item = e.Data.GetData(typeof(ListBoxItem)) as ListBoxItem;
-            var listBoxItem = item.DataContext as Twitter.Account;
+            var account = item.DataContext as Twitter.Account;
             var list = ListBox.ItemsSource as Twitter.IndexObservableCollection<Twitter.Account>;
-            int oldIndex = list.IndexOf(listBoxItem);
+            int oldIndex = list.IndexOf(account);
             // Accounts.Index keeps pointing at the active account after the move.
             var active = list.CurrentItem;
 

@@ -105,16 +105,16 @@ namespace Soarer
             // Accounts.Index keeps pointing at the active account after the move.
             var active = list.CurrentItem;
 
-            int iRet;
-            for (iRet = 0; iRet < list.Count; iRet++)
+            int i;
+            for (i = 0; i < list.Count; i++)
             {
-                var listBoxItemRet = ListBox.ItemContainerGenerator.ContainerFromIndex(iRet) as ListBoxItem;
-                var releativeRet = ListBox.PointFromScreen(listBoxItemRet.PointToScreen(new Point(0, listBoxItemRet.ActualHeight / 2)));
-                if (dropPosition.Y < releativeRet.Y)
+                var container = ListBox.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
+                var midpoint = ListBox.PointFromScreen(container.PointToScreen(new Point(0, container.ActualHeight / 2)));
+                if (dropPosition.Y < midpoint.Y)
                 {
                     // Moving down shifts later items up by one after removal, so the target is one
                     // less; e.g. from 1 dropped above item 4 lands at 3.
-                    list.Move(oldIndex, oldIndex < iRet ? iRet - 1 : iRet);
+                    list.Move(oldIndex, oldIndex < i ? i - 1 : i);
                     list.Index = list.IndexOf(active);
                     return;
                 }

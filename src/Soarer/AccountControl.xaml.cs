@@ -120,8 +120,7 @@ namespace Soarer
                 }
             }
             // Below every midpoint, the item goes to the end.
-            var index = list.Count - 1;
-            list.Move(oldIndex, index);
+            list.Move(oldIndex, list.Count - 1);
             list.Index = list.IndexOf(active);
             return;
         }

@@ -251,7 +251,7 @@ namespace Soarer {
 		/// 139 leaves the flipped value; other errors show a message and flip it back.
 		/// </summary>
 		public static void Favorite(MainWindow MainWindow, Status status) {
-			var result = new Action<TwitterStatus, TwitterResponse>((_result, response) => {
+			var callback = new Action<TwitterStatus, TwitterResponse>((result, response) => {
 				if (response.Error != null) {
 					// すでにお気に入りに登録されていた時は無視し、それ以外のエラーのときは各種表示
 					if (response.Error.Code == (int)TwitterErrorResolver.ErrorCodes.AlreadyFavoritedThisStatus) {
@@ -261,14 +261,14 @@ namespace Soarer {
 					status.Body.IsFavorited = !status.Body.IsFavorited;
 					return;
 				}
-				status.Body.IsFavorited = _result.IsFavorited;
+				status.Body.IsFavorited = result.IsFavorited;
 			});
 			// Reads the flag before it is flipped, so the request matches the state the user saw.
 			if (status.Body.IsFavorited == false) {
-				MainWindow.Accounts.CurrentItem.Soarer.Client.FavoriteTweet(new FavoriteTweetOptions() { Id = status.Body.Id }, result);
+				MainWindow.Accounts.CurrentItem.Soarer.Client.FavoriteTweet(new FavoriteTweetOptions() { Id = status.Body.Id }, callback);
 			}
 			else {
-				MainWindow.Accounts.CurrentItem.Soarer.Client.UnfavoriteTweet(new UnfavoriteTweetOptions() { Id = status.Body.Id }, result);
+				MainWindow.Accounts.CurrentItem.Soarer.Client.UnfavoriteTweet(new UnfavoriteTweetOptions() { Id = status.Body.Id }, callback);
 			}
 			status.Body.IsFavorited = !status.Body.IsFavorited;
 		}

@@ -193,32 +193,32 @@ namespace Soarer
                 return null;
 
             // ToLocalTime treats a time whose Kind is Unspecified as UTC.
-            DateTime DateTime = ((DateTime)values[0]).ToLocalTime();
+            DateTime time = ((DateTime)values[0]).ToLocalTime();
             Settings.DateTimeType type = (Settings.DateTimeType)values[1];
 
             if (type == Settings.DateTimeType.AbsoluteTime)
             {
-                return DateTime.ToShortDateString() + " " + DateTime.ToShortTimeString();
+                return time.ToShortDateString() + " " + time.ToShortTimeString();
             }
             else
             {
                 // Examples: −5 s gives "0秒", 45 s gives "45秒", 90 min gives "1時間", 3 d 5 h gives
                 // "3日", 10 days ago gives month and day, and over 365 days gives the short date.
-                TimeSpan TimeSpan = DateTime.Now - DateTime;
-                if (TimeSpan.TotalSeconds < 0)
+                TimeSpan elapsed = DateTime.Now - time;
+                if (elapsed.TotalSeconds < 0)
                     return "0秒";
-                else if (TimeSpan.TotalDays > 365)
-                    return DateTime.ToShortDateString();
-                else if (TimeSpan.TotalDays > 7)
-                    return string.Format("{0}月{1}日", DateTime.Month, DateTime.Day);
-                else if (TimeSpan.TotalDays >= 1)
-                    return string.Format("{0}日", TimeSpan.Days);
-                else if (TimeSpan.TotalHours >= 1)
-                    return string.Format("{0}時間", TimeSpan.Hours);
-                else if (TimeSpan.TotalMinutes >= 1)
-                    return string.Format("{0}分", TimeSpan.Minutes);
+                else if (elapsed.TotalDays > 365)
+                    return time.ToShortDateString();
+                else if (elapsed.TotalDays > 7)
+                    return string.Format("{0}月{1}日", time.Month, time.Day);
+                else if (elapsed.TotalDays >= 1)
+                    return string.Format("{0}日", elapsed.Days);
+                else if (elapsed.TotalHours >= 1)
+                    return string.Format("{0}時間", elapsed.Hours);
+                else if (elapsed.TotalMinutes >= 1)
+                    return string.Format("{0}分", elapsed.Minutes);
                 else
-                    return string.Format("{0}秒", TimeSpan.Seconds);
+                    return string.Format("{0}秒", elapsed.Seconds);
             }
         }
 

@@ -313,8 +313,8 @@ namespace Soarer
                 else if (entity is TwitterHashTag)
                 {
                     var hashTag = entity as TwitterHashTag;
-                    var regex = (new Regex("[#＃]" + Regex.Escape(hashTag.Text))).Match(User.Body.Description, lastIndex);
-                    int index = regex.Index;
+                    var match = (new Regex("[#＃]" + Regex.Escape(hashTag.Text))).Match(User.Body.Description, lastIndex);
+                    int index = match.Index;
 
                     text = User.Body.Description.Substring(lastIndex, index - lastIndex);
                     DescriptionTextBlock.Inlines.Add(text);
@@ -334,8 +334,8 @@ namespace Soarer
                 else if (entity is TwitterMention)
                 {
                     var mention = entity as TwitterMention;
-                    var regex = (new Regex("[@＠]" + mention.ScreenName, RegexOptions.IgnoreCase)).Match(User.Body.Description, lastIndex);
-                    int index = regex.Index;
+                    var match = (new Regex("[@＠]" + mention.ScreenName, RegexOptions.IgnoreCase)).Match(User.Body.Description, lastIndex);
+                    int index = match.Index;
 
                     text = User.Body.Description.Substring(lastIndex, index - lastIndex);
                     DescriptionTextBlock.Inlines.Add(text);

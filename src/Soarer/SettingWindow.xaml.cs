@@ -649,8 +649,8 @@ namespace Soarer
 			// their names are listed.
 			if (accounts.Any(x => x.Status == LogInStatus.Processing))
 			{
-				var accounts2 = String.Join(", ", accounts.Where(x => x.Status == LogInStatus.Processing).Select(x => "'@" + x.User.ScreenName + "'"));
-				MessageBoxHelper.Show(this, "アカウント", accounts2 + " が、ログイン中のため削除できません", null, MessageBoxButton.OK, MessageBoxImage.Error);
+				var processingNames = String.Join(", ", accounts.Where(x => x.Status == LogInStatus.Processing).Select(x => "'@" + x.User.ScreenName + "'"));
+				MessageBoxHelper.Show(this, "アカウント", processingNames + " が、ログイン中のため削除できません", null, MessageBoxButton.OK, MessageBoxImage.Error);
 				return;
 			}
 
@@ -662,8 +662,8 @@ namespace Soarer
 
 			// Accounts still registering are left out of the name list, since they may have no
 			// screen name yet; the warning line mentions them instead.
-			var abounts2 = String.Join(", ", accounts.Where(x => x.Status != LogInStatus.Registering).Select(x => "'@" + x.User.ScreenName + "'"));
-			var result = MessageBoxHelper.Show(this, "アカウント", warning + abounts2 + " を削除しますか?", null, MessageBoxButton.YesNo, MessageBoxImage.Warning);
+			var names = String.Join(", ", accounts.Where(x => x.Status != LogInStatus.Registering).Select(x => "'@" + x.User.ScreenName + "'"));
+			var result = MessageBoxHelper.Show(this, "アカウント", warning + names + " を削除しますか?", null, MessageBoxButton.YesNo, MessageBoxImage.Warning);
 			if (result == MessageBoxResult.No)
 			{
 				return;

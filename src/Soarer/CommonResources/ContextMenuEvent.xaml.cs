@@ -86,8 +86,8 @@ namespace Soarer.CommonResources
         private void TextBlockUrlCopyMenuItem_Click(object sender, RoutedEventArgs e)
         {
             var menuItem = sender as MenuItem;
-            var output = menuItem.DataContext as Status;
-            Clipboard.SetText(string.Format("https://twitter.com/{0}/status/{1}", output.Body.User.ScreenName, output.Body.Id));
+            var status = menuItem.DataContext as Status;
+            Clipboard.SetText(string.Format("https://twitter.com/{0}/status/{1}", status.Body.User.ScreenName, status.Body.Id));
         }
 
         /// <summary>

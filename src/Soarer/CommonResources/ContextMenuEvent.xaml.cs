@@ -124,8 +124,8 @@ namespace Soarer.CommonResources
             // Expects the visual chain Image inside InlineUIContainer inside Hyperlink; any other
             // nesting leaves a null and throws.
             var image = contextMenu.PlacementTarget as Image;
-            var border = image.Parent as InlineUIContainer;
-            var link = border.Parent as Hyperlink;
+            var container = image.Parent as InlineUIContainer;
+            var link = container.Parent as Hyperlink;
             // Raising Click reuses whatever handler the hyperlink already has, so opening from the
             // menu behaves exactly like clicking the image.
             link.RaiseEvent(new RoutedEventArgs(Hyperlink.ClickEvent));
@@ -138,8 +138,8 @@ namespace Soarer.CommonResources
         {
             var contextMenu = GetContextMenuFromMenuItem(item);
             var image = contextMenu.PlacementTarget as Image;
-            var border = image.Parent as InlineUIContainer;
-            var link = border.Parent as Hyperlink;
+            var container = image.Parent as InlineUIContainer;
+            var link = container.Parent as Hyperlink;
             // The Tag decides the URL: an image preview gives its page URL, a video preview its
             // URL, and anything else falls back to NavigateUri, which must then be set.
             if (link.Tag is ImagePreviewData)

@@ -180,12 +180,12 @@ namespace Soarer.CommonResources
         /// </summary>
         private void LinkOpenMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            var directModeLink = GetSourceElementFromMenuItem(sender as MenuItem);
+            var link = GetSourceElementFromMenuItem(sender as MenuItem);
             // The owner can be null when the menu was not opened from a content element, so the
             // action is then silently skipped.
-            if (directModeLink != null)
+            if (link != null)
             {
-                directModeLink.RaiseEvent(new RoutedEventArgs(Hyperlink.ClickEvent));
+                link.RaiseEvent(new RoutedEventArgs(Hyperlink.ClickEvent));
             }
         }
 
@@ -194,12 +194,12 @@ namespace Soarer.CommonResources
         /// </summary>
         private void LinkUrlCopyMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            var directModeLink = GetSourceElementFromMenuItem(sender as MenuItem);
-            if (directModeLink != null)
+            var link = GetSourceElementFromMenuItem(sender as MenuItem);
+            if (link != null)
             {
                 // The link's full URL is read from its ToolTip, so the tooltip must carry the URL
                 // and not descriptive text.
-                Clipboard.SetText(directModeLink.ToolTip.ToString());
+                Clipboard.SetText(link.ToolTip.ToString());
             }
         }
 
@@ -208,10 +208,10 @@ namespace Soarer.CommonResources
         /// </summary>
         private void LinkUrlTweetMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            var directModeLink = GetSourceElementFromMenuItem(sender as MenuItem);
-            if (directModeLink != null)
+            var link = GetSourceElementFromMenuItem(sender as MenuItem);
+            if (link != null)
             {
-                GetMainWindowFromMenuItem(sender as MenuItem).OpenTweetWindow(directModeLink.ToolTip.ToString());
+                GetMainWindowFromMenuItem(sender as MenuItem).OpenTweetWindow(link.ToolTip.ToString());
             }
         }
 

@@ -462,11 +462,11 @@ namespace Soarer
 				try { xml.LoadXml(e.Result); } catch (XmlException) { return; }
 				var node = xml.SelectSingleNode("//thumbnail_url");
 				if (node == null) return;
-				var i = node.InnerText;
-				if (string.IsNullOrEmpty(i)) return;
+				var thumbnailUrl = node.InnerText;
+				if (string.IsNullOrEmpty(thumbnailUrl)) return;
 				BitmapImage bitmap;
 				Uri uri;
-				if (Uri.TryCreate(i, UriKind.Absolute, out uri)) {
+				if (Uri.TryCreate(thumbnailUrl, UriKind.Absolute, out uri)) {
 					bitmap = new BitmapImage(uri);
 				}
 				else {

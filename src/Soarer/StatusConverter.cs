@@ -77,14 +77,14 @@ namespace Soarer
 						// accepted. The two are one character each, so the length of "@" + name
 						// fits either.
 						var i = new Regex("[@＠]" + mention.ScreenName, RegexOptions.IgnoreCase).Match(tweet.TextDecoded, index).Index;
-						var one = tweet.TextDecoded.Substring(index, i - index);
-						textBlock.Inlines.Add(one);
-						text += one;
-						fullText += one;
+						var plainText = tweet.TextDecoded.Substring(index, i - index);
+						textBlock.Inlines.Add(plainText);
+						text += plainText;
+						fullText += plainText;
 						// Taking the slice from the text keeps the author's casing and sign, since
 						// the match ignores case.
-						var two = tweet.TextDecoded.Substring(i, ("@" + mention.ScreenName).Length);
-						var hyperlink = new Hyperlink(new Run(two)) {
+						var linkText = tweet.TextDecoded.Substring(i, ("@" + mention.ScreenName).Length);
+						var hyperlink = new Hyperlink(new Run(linkText)) {
 							NavigateUri = new Uri("https://twitter.com/" + mention.ScreenName),
 							ToolTip = mention.Name + "\n@" + mention.ScreenName,
 							Tag = mention.ScreenName,
@@ -92,8 +92,8 @@ namespace Soarer
 						};
 						hyperlink.SetResourceReference(TextElement.ForegroundProperty, "TimelineLinkForeground");
 						hyperlink.Click += userLink_Click;
-						text += two;
-						fullText += two;
+						text += linkText;
+						fullText += linkText;
 						textBlock.Inlines.Add(hyperlink);
 						index = i + ("@" + mention.ScreenName).Length;
 					} else if (entity is TweetSharp.TwitterMedia) {
@@ -102,19 +102,19 @@ namespace Soarer
 						// When the media URL is not in the text, no text is emitted and index
 						// stays put, but the thumbnail below is still added.
 						if (j >= 0) {
-							var one = tweet.TextDecoded.Substring(index, tweet.TextDecoded.IndexOf(media.Url, index) - index);
-							textBlock.Inlines.Add(one);
-							text += one;
-							fullText += one;
-							var two = media.DisplayUrl;
-							var hyperlink = new Hyperlink(new Run(two)) {
+							var plainText = tweet.TextDecoded.Substring(index, tweet.TextDecoded.IndexOf(media.Url, index) - index);
+							textBlock.Inlines.Add(plainText);
+							text += plainText;
+							fullText += plainText;
+							var linkText = media.DisplayUrl;
+							var hyperlink = new Hyperlink(new Run(linkText)) {
 								NavigateUri = new Uri(media.Url),
 								ToolTip = media.ExpandedUrl,
 								ContextMenu = Application.Current.FindResource("LinkContextMenu") as ContextMenu
 							};
 							hyperlink.SetResourceReference(TextElement.ForegroundProperty, "TimelineLinkForeground");
 							hyperlink.Click += link_Click;
-							text += two;
+							text += linkText;
 							// fullText gets the expanded URL while text keeps the short display
 							// form.
 							fullText += media.ExpandedUrl;
@@ -128,19 +128,19 @@ namespace Soarer
 						imageLinks.Add(imageLink);
 					} else if (entity is TweetSharp.TwitterUrl) {
 						var url = (TweetSharp.TwitterUrl)entity;
-						var one = tweet.TextDecoded.Substring(index, tweet.TextDecoded.IndexOf(url.Value, index) - index);
-						text += one;
-						fullText += one;
-						textBlock.Inlines.Add(one);
-						string two;
+						var plainText = tweet.TextDecoded.Substring(index, tweet.TextDecoded.IndexOf(url.Value, index) - index);
+						text += plainText;
+						fullText += plainText;
+						textBlock.Inlines.Add(plainText);
+						string linkText;
 						try {
 							// GetUnicode turns punycode labels into Unicode for display. It throws
 							// on labels it cannot map, so the raw display URL is kept then.
-							two = idn.GetUnicode(url.DisplayUrl);
+							linkText = idn.GetUnicode(url.DisplayUrl);
 						} catch {
-							two = url.DisplayUrl;
+							linkText = url.DisplayUrl;
 						}
-						var hyperlink = new Hyperlink(new Run(two)) {
+						var hyperlink = new Hyperlink(new Run(linkText)) {
 							NavigateUri = new Uri(url.Value),
 							ToolTip = url.ExpandedValue,
 							ContextMenu = Application.Current.FindResource("LinkContextMenu") as ContextMenu
@@ -160,7 +160,7 @@ namespace Soarer
 						} else {
 							hyperlink.Click += link_Click;
 						}
-						text += two;
+						text += linkText;
 						fullText += url.ExpandedValue;
 						textBlock.Inlines.Add(hyperlink);
 						index = tweet.TextDecoded.IndexOf(url.Value, index) + url.Value.Length;
@@ -212,20 +212,20 @@ namespace Soarer
 						// Like mentions, this accepts the full-width sign and matches from index
 						// onward so earlier text is skipped.
 						var j = new Regex("[#＃]" + hashTag.Text).Match(tweet.TextDecoded, index).Index;
-						var one = tweet.TextDecoded.Substring(index, j - index);
-						text += one;
-						fullText += one;
-						textBlock.Inlines.Add(one);
-						var two = tweet.TextDecoded.Substring(j, ("#" + hashTag.Text).Length);
-						var hyperlink = new Hyperlink(new Run(two)) {
+						var plainText = tweet.TextDecoded.Substring(index, j - index);
+						text += plainText;
+						fullText += plainText;
+						textBlock.Inlines.Add(plainText);
+						var linkText = tweet.TextDecoded.Substring(j, ("#" + hashTag.Text).Length);
+						var hyperlink = new Hyperlink(new Run(linkText)) {
 							Tag = hashTag.Text,
 							ContextMenu = Application.Current.FindResource("HashTagLinkContextMenu") as ContextMenu,
 							NavigateUri = new Uri("https://twitter.com/search?q=%23" + hashTag.Text)
 						};
 						hyperlink.SetResourceReference(TextElement.ForegroundProperty, "TimelineLinkForeground");
 						hyperlink.Click += searchLink_Click;
-						text += two;
-						fullText += two;
+						text += linkText;
+						fullText += linkText;
 						textBlock.Inlines.Add(hyperlink);
 						index = j + ("#" + hashTag.Text).Length;
 					}
@@ -234,10 +234,10 @@ namespace Soarer
 			// This emits whatever follows the last entity, or the whole text when there are no
 			// entities.
 			if (index < tweet.TextDecoded.Length) {
-				var one = tweet.TextDecoded.Substring(index);
-				text += one;
-				fullText += one;
-				textBlock.Inlines.Add(one);
+				var plainText = tweet.TextDecoded.Substring(index);
+				text += plainText;
+				fullText += plainText;
+				textBlock.Inlines.Add(plainText);
 			}
 			// With no thumbnails there is no trailing line break.
 			if (imageLinks.Count == 0) {

@@ -301,7 +301,7 @@ namespace Soarer
 				this.MainWindow.ViewControl1.ListBox.ItemsSource = null;
 				this.MainWindow.ViewControl2.ListBox.ItemsSource = null;
 				this.MainWindow.HideStatusTextBlock();
-				this.MainWindow.AccountImage.Source = (ImageSource)(ResourceHelper.GetResource("login_none.png"));
+				this.MainWindow.AccountImage.Source = ResourceHelper.GetResource("login_none.png");
 				if (this.MainWindow.NewTweetWindow != null)
 				{
 					this.MainWindow.NewTweetWindow.Close();

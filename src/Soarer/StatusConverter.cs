@@ -347,7 +347,7 @@ namespace Soarer
 					Height = 75,
 					Stretch = System.Windows.Media.Stretch.UniformToFill,
 					Margin = new Thickness(0, 6, 4, 0),
-					Source = (ImageSource)ResourceHelper.GetResource("Timeline/thumbnail.png"),
+					Source = ResourceHelper.GetResource("Timeline/thumbnail.png"),
 					ContextMenu = Application.Current.FindResource("MediaContextMenu") as ContextMenu
 				};
 				Uri uri;

@@ -60,22 +60,22 @@ namespace Soarer
       {
         case WebService.YouTube:
           Title = "YouTube";
-          Icon = (ImageSource)ResourceHelper.GetResource("YouTube.ico");
+          Icon = ResourceHelper.GetResource("YouTube.ico");
           break;
         case WebService.NicoVideo:
         case WebService.NicoVideoApi:
           Title = "ニコニコ動画";
-          Icon = (ImageSource)ResourceHelper.GetResource("NicoVideo.ico");
+          Icon = ResourceHelper.GetResource("NicoVideo.ico");
           break;
         case WebService.TwitCasting:
           Title = "TwitCasting: @" + previewData.VideoId + " さんのライブ";
-          Icon = (ImageSource)ResourceHelper.GetResource("TwitCasting.ico");
+          Icon = ResourceHelper.GetResource("TwitCasting.ico");
           // TwitCasting keeps the 640 by 360 default and adds 36 to the height.
           Height = Height + 36;
           break;
         case WebService.Vine:
           Title = "Vine";
-          Icon = (ImageSource)ResourceHelper.GetResource("Vine.ico");
+          Icon = ResourceHelper.GetResource("Vine.ico");
           break;
       }
     }
@@ -95,7 +95,7 @@ namespace Soarer
           VideoWebBrowser.NavigateToString(GetEmbedHtml()); // Embed用のHtmlを表示してみる
           break;
         case WebService.Twitter:
-          Icon = (ImageSource)_previewData.GifData.Icon;
+          Icon = _previewData.GifData.Icon;
           Title = _previewData.GifData.Text;
           ResizeMode = System.Windows.ResizeMode.CanMinimize;
 

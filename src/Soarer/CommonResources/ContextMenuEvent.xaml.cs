@@ -494,31 +494,31 @@ namespace Soarer.CommonResources
             if (senderStatus.Body.IsFavorited)
             {
                 goToFavMenuItem.Header = "お気に入り解除(_F)";
-                (goToFavMenuItem.Icon as Image).Source = (ImageSource)ResourceHelper.GetResource("Timeline/favorite_done.png");
+                (goToFavMenuItem.Icon as Image).Source = ResourceHelper.GetResource("Timeline/favorite_done.png");
             }
             else
             {
                 goToFavMenuItem.Header = "お気に入り(_F)";
-                (goToFavMenuItem.Icon as Image).Source = (ImageSource)ResourceHelper.GetResource("Timeline/favorite_light.png");
+                (goToFavMenuItem.Icon as Image).Source = ResourceHelper.GetResource("Timeline/favorite_light.png");
             }
             // The user's own posts can never be reposted, and neither can posts from protected
             // users; both cases disable the item and swap the icon.
             if (currentPage.MainWindow.Accounts.CurrentItem.User.ScreenName == senderStatus.Body.User.ScreenName)
             {
                 goToRtMenuItem.IsEnabled = false;
-                (goToRtMenuItem.Icon as Image).Source = (ImageSource)ResourceHelper.GetResource("Timeline/retweet_disabled.png");
+                (goToRtMenuItem.Icon as Image).Source = ResourceHelper.GetResource("Timeline/retweet_disabled.png");
             }
             else
             {
                 if (senderStatus.Body.User.IsProtected == true)
                 {
                     goToRtMenuItem.IsEnabled = false;
-                    (goToRtMenuItem.Icon as Image).Source = (ImageSource)ResourceHelper.GetResource("Timeline/retweet_disabled.png");
+                    (goToRtMenuItem.Icon as Image).Source = ResourceHelper.GetResource("Timeline/retweet_disabled.png");
                 }
                 else
                 {
                     goToRtMenuItem.IsEnabled = true;
-                    (goToRtMenuItem.Icon as Image).Source = (ImageSource)ResourceHelper.GetResource("Timeline/retweet_light.png");
+                    (goToRtMenuItem.Icon as Image).Source = ResourceHelper.GetResource("Timeline/retweet_light.png");
                 }
             }
             // The account-window item appears only when the post's author is one of the accounts

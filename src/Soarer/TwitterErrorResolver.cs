@@ -172,7 +172,7 @@ namespace Soarer
         {
             // 89 is InvalidOrExpiredToken. It gets the re-register prompt instead of a plain box.
             // A null error shows GetMessage's unknown-error text.
-            if (error != null && error.Code == 89)
+            if (error != null && error.Code == (int)ErrorCodes.InvalidOrExpiredToken)
             {
                 RequireReregister(error, title, mainInstruction, GetMessage(error), mainWindow, owner);
                 return;

@@ -92,7 +92,7 @@ namespace Soarer
 
             // Saved before the dialog, so the report exists even if the process ends while the
             // dialog is open.
-            Utilities.SaveSettings(exception, false, "LastException");
+            Utilities.SaveSettings(exception, false, Resources.LastExceptionFileName);
 
             var options = new TaskDialogInterop.TaskDialogOptions()
             {

@@ -31,7 +31,7 @@ namespace Soarer
         /// <param name="e">イベントの引数</param>
         private static void OnUpdate(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            ((BindableFlowDocumentScrollViewer)(object)sender).UpdateDocument(sender as FlowDocumentScrollViewer, e.NewValue as FlowDocument);
+            ((BindableFlowDocumentScrollViewer)sender).UpdateDocument(sender as FlowDocumentScrollViewer, e.NewValue as FlowDocument);
         }
 
         /// <summary>

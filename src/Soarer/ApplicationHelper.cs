@@ -34,10 +34,10 @@ namespace Soarer
         public static void DisableMaximizeButton(Window window)
         {
             var hwnd = new WindowInteropHelper(window).Handle;
-            var extendedStyle = NativeMethods.GetWindowLong(hwnd, GWL.STYLE);
+            var style = NativeMethods.GetWindowLong(hwnd, GWL.STYLE);
             // Only the maximize box is cleared; double-click and the other buttons still follow
             // the remaining style bits.
-            NativeMethods.SetWindowLong(hwnd, GWL.STYLE, extendedStyle & ~(int)WS.MAXIMIZEBOX);
+            NativeMethods.SetWindowLong(hwnd, GWL.STYLE, style & ~(int)WS.MAXIMIZEBOX);
         }
 
         /// <summary>

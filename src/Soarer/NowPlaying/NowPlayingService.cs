@@ -176,25 +176,25 @@ namespace Soarer.NowPlaying
                     // A random name under the temp folder avoids clashes between calls; the
                     // extension is added only for the three known formats, and any other format is
                     // saved without one.
-                    string tempDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+                    string artworkPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
                     switch (artwork.Format)
                     {
                         case ITArtworkFormat.ITArtworkFormatBMP:
-                            tempDirectory += ".bmp";
+                            artworkPath += ".bmp";
                             break;
                         case ITArtworkFormat.ITArtworkFormatJPEG:
-                            tempDirectory += ".jpg";
+                            artworkPath += ".jpg";
                             break;
                         case ITArtworkFormat.ITArtworkFormatPNG:
-                            tempDirectory += ".png";
+                            artworkPath += ".png";
                             break;
                         default:
                             break;
                     }
                     // The saved file is left in the temp folder for the caller to use; this method
                     // never deletes it.
-                    artwork.SaveArtworkToFile(tempDirectory);
-                    media.Artwork = new System.IO.FileInfo(tempDirectory);
+                    artwork.SaveArtworkToFile(artworkPath);
+                    media.Artwork = new System.IO.FileInfo(artworkPath);
                 }
                 return media;
             }

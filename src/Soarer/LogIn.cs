@@ -88,16 +88,16 @@ namespace Soarer
 						var officialService = new Service { AccessToken = officialToken, Client = official };
 						Task.Factory.StartNew(() =>
 						{
-							var core = official.ListBlockedUserIds(new ListBlockedUserIdsOptions
+							var blockedIds = official.ListBlockedUserIds(new ListBlockedUserIdsOptions
 							{
 								Cursor = -1,
 							});
-							while (core != null && core.NextCursor != null)
+							while (blockedIds != null && blockedIds.NextCursor != null)
 							{
-								this.Account.BlockingUsers.AddRange(core);
-								core = official.ListBlockedUserIds(new ListBlockedUserIdsOptions
+								this.Account.BlockingUsers.AddRange(blockedIds);
+								blockedIds = official.ListBlockedUserIds(new ListBlockedUserIdsOptions
 								{
-									Cursor = core.NextCursor,
+									Cursor = blockedIds.NextCursor,
 								});
 							}
 							this.Account.NoRetweetUsers = new List<long>(officialService.ListNoRetweets().ContentEntity);

@@ -5,7 +5,7 @@ namespace TweetSharp {
     /// </summary>
     public static class Globals {
         public const string Authority = "https://api.twitter.com";
-        public const string UserStreamsAuthorityt = "https://userstream.twitter.com";
+        public const string UserStreamsAuthority = "https://userstream.twitter.com";
         public const string PublicStreamsAuthority = "https://stream.twitter.com";
     }
 }

@@ -231,7 +231,7 @@ namespace TweetSharp
                 return;
             }
             var request = NewRequest(WebMethod.Get, "user.json");
-            request.Authority = Globals.UserStreamsAuthorityt;
+            request.Authority = Globals.UserStreamsAuthority;
             Task.Factory.StartNew(() =>
             {
                 var messageResponse = new TwitterResponse(new RestResponse());
